@@ -1,0 +1,6 @@
+/// <summary>
+/// Kinds of alerts shown to the player.
+/// </summary>
+public enum AlertType {
+	MobileDataCharge,
+}
