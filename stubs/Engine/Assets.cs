@@ -1,0 +1,328 @@
+// Stand-in of the Unity engine (not Unity): assets, Resources, PlayerPrefs and asset bundles.
+// Resources are the files under `Resources/` next to the assemblies; PlayerPrefs is a JSON file in
+// persistentDataPath; an asset bundle is a zip whose entries become assets.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+
+        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text))
+        {
+        }
+
+        internal TextAsset(byte[] data)
+        {
+            this.data = data;
+        }
+
+        public string text { get { return Encoding.UTF8.GetString(data); } }
+        public byte[] bytes { get { return data; } }
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; protected set; }
+        public virtual int height { get; protected set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        /// <summary>Reads the size of a PNG; false (and the size kept) when the bytes are no PNG.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
+            width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+            height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+            return true;
+        }
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get; internal set; }
+        public int samples { get; internal set; }
+        public int channels { get; internal set; }
+        public int frequency { get; internal set; }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+        }
+
+        /// <summary>A clip from a WAV file's header (length from its data size); other formats get length 0.</summary>
+        internal static AudioClip FromBytes(string name, byte[] data)
+        {
+            var clip = new AudioClip { name = name };
+            if (data.Length >= 44 && Encoding.ASCII.GetString(data, 0, 4) == "RIFF")
+            {
+                clip.channels = BitConverter.ToInt16(data, 22);
+                clip.frequency = BitConverter.ToInt32(data, 24);
+                int bytesPerSecond = BitConverter.ToInt32(data, 28);
+                int dataSize = BitConverter.ToInt32(data, 40);
+                clip.length = bytesPerSecond > 0 ? (float)dataSize / bytesPerSecond : 0f;
+                clip.samples = (int)(clip.length * clip.frequency);
+            }
+            return clip;
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        float startedAt;
+        float offset;
+
+        public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+        public float volume { get; set; } = 1f;
+        public bool isPlaying { get; private set; }
+
+        /// <summary>Playback position: advances with Time.time while playing; settable to seek.</summary>
+        public float time
+        {
+            get { return isPlaying ? offset + Time.time - startedAt : offset; }
+            set
+            {
+                offset = value;
+                startedAt = Time.time;
+            }
+        }
+
+        public void Play()
+        {
+            if (!isPlaying) startedAt = Time.time;
+            isPlaying = true;
+        }
+
+        public void Pause()
+        {
+            offset = time;
+            isPlaying = false;
+        }
+
+        public void Stop()
+        {
+            offset = 0f;
+            isPlaying = false;
+        }
+    }
+
+    public static class Resources
+    {
+        static string Root
+        {
+            get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
+        }
+
+        public static Object Load(string path)
+        {
+            return Load<Object>(path);
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            string dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? "");
+            if (!Directory.Exists(dir)) return null;
+            string wanted = Path.GetFileName(path);
+            return Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal)
+                .Where(f => Path.GetFileNameWithoutExtension(f) == wanted)
+                .Select(FromFile).OfType<T>().FirstOrDefault();
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            string dir = Path.Combine(Root, path);
+            if (!Directory.Exists(dir)) return new T[0];
+            return Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal).Select(FromFile).OfType<T>().ToArray();
+        }
+
+        public static void UnloadAsset(Object asset)
+        {
+            if (asset != null) asset.destroyed = true;
+        }
+
+        static Object FromFile(string file)
+        {
+            return FromBytes(Path.GetFileName(file), File.ReadAllBytes(file));
+        }
+
+        internal static Object FromBytes(string fileName, byte[] data)
+        {
+            string name = Path.GetFileNameWithoutExtension(fileName);
+            switch (Path.GetExtension(fileName).ToLowerInvariant())
+            {
+                case ".png":
+                case ".jpg":
+                    var texture = new Texture2D(0, 0) { name = name };
+                    texture.LoadImage(data);
+                    return texture;
+                case ".wav":
+                case ".ogg":
+                case ".mp3":
+                    return AudioClip.FromBytes(name, data);
+                default:
+                    return new TextAsset(data) { name = name };
+            }
+        }
+    }
+
+    public sealed class AssetBundle : Object
+    {
+        readonly List<Object> assets;
+
+        AssetBundle(List<Object> assets)
+        {
+            this.assets = assets;
+        }
+
+        /// <summary>Null when the bytes are no zip.</summary>
+        internal static AssetBundle FromZip(byte[] data)
+        {
+            try
+            {
+                using (var zip = new ZipArchive(new MemoryStream(data), ZipArchiveMode.Read))
+                {
+                    var assets = new List<Object>();
+                    foreach (var entry in zip.Entries.Where(e => e.Length > 0 || !e.FullName.EndsWith("/")))
+                    {
+                        var buffer = new MemoryStream();
+                        using (var s = entry.Open()) s.CopyTo(buffer);
+                        assets.Add(Resources.FromBytes(entry.Name, buffer.ToArray()));
+                    }
+                    return new AssetBundle(assets);
+                }
+            }
+            catch (InvalidDataException)
+            {
+                return null;
+            }
+        }
+
+        public static AssetBundle LoadFromMemory(byte[] binary)
+        {
+            return FromZip(binary);
+        }
+
+        public Object[] LoadAll()
+        {
+            return assets.Where(a => !a.destroyed).ToArray();
+        }
+
+        public T[] LoadAll<T>() where T : Object
+        {
+            return LoadAll().OfType<T>().ToArray();
+        }
+
+        public Object Load(string name)
+        {
+            return LoadAll().FirstOrDefault(a => a.name == name);
+        }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects)
+            {
+                foreach (var a in assets) a.destroyed = true;
+            }
+            destroyed = true;
+        }
+    }
+
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, object> values;
+        static string loadedFrom;
+
+        static string FilePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); }
+        }
+
+        static Dictionary<string, object> Values
+        {
+            get
+            {
+                string file = FilePath;
+                if (values == null || loadedFrom != file)
+                {
+                    loadedFrom = file;
+                    values = File.Exists(file)
+                        ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(file))
+                        : new Dictionary<string, object>();
+                }
+                return values;
+            }
+        }
+
+        public static string GetString(string key, string defaultValue = "")
+        {
+            return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+        }
+
+        public static int GetInt(string key, int defaultValue = 0)
+        {
+            return Values.TryGetValue(key, out object v) && v is long l ? (int)l : defaultValue;
+        }
+
+        public static float GetFloat(string key, float defaultValue = 0f)
+        {
+            return Values.TryGetValue(key, out object v) && v is double d ? (float)d : defaultValue;
+        }
+
+        public static void SetString(string key, string value)
+        {
+            Set(key, value);
+        }
+
+        public static void SetInt(string key, int value)
+        {
+            Set(key, (long)value);
+        }
+
+        public static void SetFloat(string key, float value)
+        {
+            Set(key, (double)value);
+        }
+
+        public static bool HasKey(string key)
+        {
+            return Values.ContainsKey(key);
+        }
+
+        public static void DeleteKey(string key)
+        {
+            if (Values.Remove(key)) Save();
+        }
+
+        public static void DeleteAll()
+        {
+            Values.Clear();
+            Save();
+        }
+
+        public static void Save()
+        {
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
+        }
+
+        static void Set(string key, object value)
+        {
+            Values[key] = value;
+            Save();
+        }
+    }
+}
