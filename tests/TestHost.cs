@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one process-wide world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts from an empty world, time zero and its own persistentDataPath.</summary>
+public abstract class EngineTest : IDisposable
+{
+    protected EngineTest()
+    {
+        PlayerLoop.Reset();
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+        Application.platform = RuntimePlatform.LinuxPlayer;
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+    }
+
+    public virtual void Dispose()
+    {
+        PlayerLoop.Reset();
+    }
+}
+
+/// <summary>The server stand-in, started in this process on a free loopback port.</summary>
+public static class TestServer
+{
+    static GameServer.Server server;
+    static int port;
+
+    public static int Port
+    {
+        get
+        {
+            Start();
+            return port;
+        }
+    }
+
+    public static void Start()
+    {
+        if (server == null)
+        {
+            if (port == 0) port = FreePort();
+            server = GameServer.Server.Start(port);
+        }
+        Host.UseServer(port);
+    }
+
+    public static void Stop()
+    {
+        server?.Dispose();
+        server = null;
+    }
+
+    static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int free = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return free;
+    }
+}
