@@ -1,8 +1,11 @@
-// Stand-in of the game's server: the HTTP loop. Every request is answered with JSON.
+// Stand-in of the game's server: the HTTP loop. A request for /files/<path> gets that file from the
+// files folder; any other path is a script: the method marked [Script("<path>")] answers it with
+// JSON, the request's token echoed; an unknown script gets an error reply.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -11,6 +14,11 @@ namespace GameServer
 {
     public sealed class Server : IDisposable
     {
+        const string FilesPrefix = "files/";
+
+        static readonly object gate = new object();
+        static Dictionary<string, MethodInfo> scripts;
+
         readonly HttpListener listener = new HttpListener();
 
         public int Port { get; private set; }
@@ -18,6 +26,24 @@ namespace GameServer
 
         public static Server Start(int port)
         {
+            lock (gate)
+            {
+                if (scripts == null)
+                {
+                    scripts = new Dictionary<string, MethodInfo>();
+                    foreach (Type type in typeof(Server).Assembly.GetTypes())
+                    {
+                        foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                        {
+                            ScriptAttribute script = method.GetCustomAttribute<ScriptAttribute>();
+                            if (script != null)
+                            {
+                                scripts.Add(script.Path, method);
+                            }
+                        }
+                    }
+                }
+            }
             var server = new Server { Port = port };
             server.listener.Prefixes.Add(server.BaseUrl);
             server.listener.Start();
@@ -38,12 +64,53 @@ namespace GameServer
 
         void Answer(HttpListenerContext context)
         {
-            object reply = new Dictionary<string, object> { { "error", true }, { "errorcode", 404 }, { "errorMessage", "unknown script " + context.Request.Url.AbsolutePath } };
-            byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply));
-            context.Response.ContentType = "application/json";
+            string path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/');
+            byte[] body;
+            if (path.StartsWith(FilesPrefix))
+            {
+                string file = Path.GetFullPath(Path.Combine(Data.Folder("files"), path.Substring(FilesPrefix.Length)));
+                if (!file.StartsWith(Data.Folder("files")) || !File.Exists(file))
+                {
+                    context.Response.StatusCode = 404;
+                    body = new byte[0];
+                }
+                else
+                {
+                    body = File.ReadAllBytes(file);
+                    context.Response.ContentType = "application/octet-stream";
+                }
+            }
+            else
+            {
+                body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(Run(path, new Request(context.Request))));
+                context.Response.ContentType = "application/json";
+            }
             context.Response.ContentLength64 = body.Length;
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
+        }
+
+        static Dictionary<string, object> Run(string path, Request request)
+        {
+            Dictionary<string, object> reply;
+            MethodInfo method;
+            if (!scripts.TryGetValue(path, out method))
+            {
+                reply = Reply.Error(404, "unknown script " + path);
+            }
+            else
+            {
+                // One request at a time, so scripts can keep plain in-memory state.
+                lock (gate)
+                {
+                    reply = (Dictionary<string, object>)method.Invoke(null, new object[] { request });
+                }
+            }
+            if (request["token"] != null)
+            {
+                reply["token"] = request["token"];
+            }
+            return reply;
         }
 
         public void Dispose()
