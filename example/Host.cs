@@ -7,14 +7,21 @@ using UnityEngine;
 
 public static class Host
 {
-    /// <summary>The server host named in Resources/BrivotraConfig.json.</summary>
+    /// <summary>The server hosts named in Resources/BrivotraConfig.json: default and fallback.</summary>
     public const string ServerHost = "gameserver.local";
+    public const string FallbackServerHost = "gameserver-fallback.local";
 
     public const float FrameSeconds = 1f / 30f;
 
     public static void UseServer(int port)
     {
-        Environment.SetEnvironmentVariable("UNITY_WWW_HOST_MAP", ServerHost + "=http://127.0.0.1:" + port);
+        UseServers(port, port);
+    }
+
+    /// <summary>Points the default and the fallback server host at these loopback ports.</summary>
+    public static void UseServers(int port, int fallbackPort)
+    {
+        Environment.SetEnvironmentVariable("UNITY_WWW_HOST_MAP", ServerHost + "=http://127.0.0.1:" + port + ";" + FallbackServerHost + "=http://127.0.0.1:" + fallbackPort);
     }
 
     public static void Frames(int count)
@@ -25,7 +32,10 @@ public static class Host
         }
     }
 
-    /// <summary>Runs frames until done is true; false when maxSeconds of game time or 30 s of real time pass first.</summary>
+    /// <summary>
+    /// Runs frames until done is true; false when maxSeconds of game time or 30 s of real time pass
+    /// first. Frames run faster than real time, but not while a transfer is running.
+    /// </summary>
     public static bool RunUntil(Func<bool> done, float maxSeconds = 10f)
     {
         var clock = Stopwatch.StartNew();
@@ -34,7 +44,7 @@ public static class Host
         {
             if (Time.time >= end || clock.Elapsed.TotalSeconds > 30) return false;
             PlayerLoop.Step(FrameSeconds);
-            Thread.Sleep(1);
+            Thread.Sleep(PlayerLoop.transferring ? (int)(FrameSeconds * 1000) : 1);
         }
         return true;
     }

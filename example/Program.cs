@@ -1,4 +1,5 @@
-// The example host: builds a scene and runs engine frames, printing what happened.
+// The example host: builds the boot scene and runs engine frames until the game has resolved its
+// server (or shows why it cannot), printing what happened.
 // Run: dotnet run --project example -- <server port>
 using System;
 using UnityEngine;
@@ -7,13 +8,18 @@ public static class Program
 {
     public static void Main(string[] args)
     {
-        if (args.Length > 0) Host.UseServer(int.Parse(args[0]));
+        Host.UseServer(args.Length > 0 ? int.Parse(args[0]) : 5080);
 
-        var animation = Scenes.LoadingAnimation("Loading", false);
-        animation.AnimateDone += () => Debug.Log("Loading animation done at " + Time.time.ToString("0.00") + " s");
-        Host.RunUntil(() => animation.UITexture.mainTexture != null);
-        Console.WriteLine("First frame shown: " + animation.UITexture.mainTexture.name);
-        Host.Frames(10);
-        Console.WriteLine("After " + Time.frameCount + " frames: " + animation.UITexture.mainTexture.name);
+        Scenes.Boot();
+        Host.RunUntil(() => (ServerSettings.ResolvedServerEndPoint[0] != null && ServerSettings.ResolvedServerEndPoint[1] != null) || UnityEngine.Object.FindObjectOfType<UIMsgBox>() != null, 30f);
+
+        var box = UnityEngine.Object.FindObjectOfType<UIMsgBox>();
+        if (box != null)
+        {
+            Console.WriteLine("Message box: " + box.title.text + " - " + box.message.text);
+            return;
+        }
+        Console.WriteLine("Server resolved: " + ServerSettings.ResolvedServerEndPoint[0] + " and " + ServerSettings.ResolvedServerEndPoint[1]);
+        Console.WriteLine("Server time: " + DateTimeLib.BrivotraDateTimeString);
     }
 }

@@ -25,6 +25,11 @@ namespace UnityEngine
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         static readonly List<string> sceneIndexes = new List<string>();
         static readonly List<(string name, bool additive, AsyncOperation op)> pendingLoads = new List<(string, bool, AsyncOperation)>();
+        internal static int transfersInFlight;
+
+        /// <summary>(host) True while a WWW transfer is running: game time should then follow real time.</summary>
+        public static bool transferring { get { return transfersInFlight > 0; } }
+
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         /// <summary>(host) What the host builds when the scene of that name loads.</summary>

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -89,6 +90,7 @@ namespace UnityEngine
 
         async Task Run(string target, byte[] postData, Dictionary<string, string> headers)
         {
+            Interlocked.Increment(ref PlayerLoop.transfersInFlight);
             await Task.Yield();
             try
             {
@@ -134,6 +136,10 @@ namespace UnityEngine
             catch (Exception e)
             {
                 failure = e.Message;
+            }
+            finally
+            {
+                Interlocked.Decrement(ref PlayerLoop.transfersInFlight);
             }
         }
     }

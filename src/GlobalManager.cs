@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// The boot component, on the first object of the first scene; it lives for the whole run. It
+/// resolves the game server, then syncs the account, and makes the message boxes from the prefab
+/// it holds.
+/// </summary>
+public class GlobalManager : MonoBehaviour
+{
+    public static GlobalManager instance;
+
+    public GameObject messageBoxPrefab;
+
+    void Awake()
+    {
+        instance = this;
+        DontDestroyOnLoad(gameObject);
+        ServerSettings.Initialize();
+    }
+
+    void Start()
+    {
+        Resolve();
+    }
+
+    void Resolve()
+    {
+        ServerResolve.Start(OnServerResolved, (message) =>
+        {
+            MsgBox.Retry(BrivotraConfig.Instance.productName, message, Resolve);
+        });
+    }
+
+    void OnServerResolved()
+    {
+        Debug.Log("Server resolved: " + ServerSettings.ResolvedServerEndPoint[0] + " and " + ServerSettings.ResolvedServerEndPoint[1]);
+    }
+
+    public UIMsgBox CreateUIMessageBox()
+    {
+        GameObject box = (GameObject)Instantiate(messageBoxPrefab);
+        return box.GetComponent<UIMsgBox>();
+    }
+}
