@@ -16,6 +16,10 @@ public class GlobalManager : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
         ServerSettings.Initialize();
+        gameObject.AddComponent<ChartboostAd>();
+        gameObject.AddComponent<RevMobAd>();
+        gameObject.AddComponent<SkyRocket>();
+        gameObject.AddComponent<FlurryAd>();
     }
 
     void Start()
