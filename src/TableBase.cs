@@ -15,13 +15,16 @@ public class TableBase
 {
     private const string AccountHashKey = "AccountId";
 
-    private static int scansInFlight;
+    private static readonly List<TableBase> tables = new List<TableBase>();
 
+    /// <summary>
+    /// True while the latest scan of any table waits for the server.
+    /// </summary>
     public static bool IsAnyTableTransactioning
     {
         get
         {
-            return scansInFlight > 0;
+            return tables.Exists((table) => table.scanTransaction != null);
         }
     }
 
@@ -38,6 +41,7 @@ public class TableBase
     /// Version of the last record taken from the server; an older one arriving later is dropped.
     /// </summary>
     private long version;
+    private DatabaseHubTransaction scanTransaction;
 
     public void Setup(string script, string cacheFileName, string tableName, string hashKey, string rangeKey)
     {
@@ -45,6 +49,7 @@ public class TableBase
         this.cacheFileName = cacheFileName;
         this.tableName = tableName;
         ddbTable = new ddbTable(hashKey, rangeKey);
+        tables.Add(this);
         if (cacheFileName != null && File.Exists(CachePath))
         {
             foreach (Dictionary<string, string> attributes in JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(File.ReadAllText(CachePath)))
@@ -86,7 +91,7 @@ public class TableBase
     /// </summary>
     public void Scan(Action<bool> callback)
     {
-        string url = ServerSettings.ResolvedServerEndPoint[1] + "/" + script + "?tn=" + tableName;
+        string url = ServerSettings.ResolvedServerEndPoint[0] + "/" + script + "?tn=" + tableName;
         if (IsAccountTable)
         {
             url += "&aid=" + AccountPortal.CurrentAccountID;
@@ -94,7 +99,10 @@ public class TableBase
         DatabaseHubTransaction transaction = new DatabaseHubTransaction(url);
         transaction.callback = (t) =>
         {
-            scansInFlight--;
+            if (scanTransaction == t)
+            {
+                scanTransaction = null;
+            }
             ResponseBase response = new ResponseBase();
             bool scanned = response.ParseTransaction(t) && response.ok && response.json.ContainsKey("items");
             if (scanned)
@@ -113,7 +121,7 @@ public class TableBase
             t.Dispose();
             callback(scanned);
         };
-        scansInFlight++;
+        scanTransaction = transaction;
         DatabaseHubWorker.Enqueue(transaction);
     }
 
