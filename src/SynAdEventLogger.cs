@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Meldania.Engine;
 
 /// <summary>
 /// Writes event records to a log file in the cache, one JSON record a line. The file to send is
