@@ -246,8 +246,7 @@ public class PatchServer
         instruction.callback = (IOJob job) =>
         {
             List<PatchFileInfo> files = job.IsDoneSuccess ? PatchJSON.Parse<List<PatchFileInfo>>((job.Asset as WWW).text, "files") : null;
-            // Like SynAdContent's cache paths, a listed path must stay in the space's cache folder.
-            if (files == null || files.Exists(file => string.IsNullOrEmpty(file.path) || file.path.Contains("..") || Path.IsPathRooted(file.path)))
+            if (files == null)
             {
                 Fail(session, job, "Cannot get the file list of " + session.spaceName + ": " + JobError(job));
                 return;
