@@ -78,14 +78,6 @@ public class TableBase
         }
     }
 
-    public bool IsServerTable
-    {
-        get
-        {
-            return script != null;
-        }
-    }
-
     /// <summary>
     /// Replaces the items with the server's; callback(false) when the scan failed (the items stay).
     /// </summary>
