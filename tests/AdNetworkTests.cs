@@ -17,6 +17,12 @@ public class AdNetworkTests : EngineTest
         Host.Frames(1);
     }
 
+    public override void Dispose()
+    {
+        AccountPortal.CurrentAccountFacebookBirthday = AccountPortal.CurrentAccountFacebookGender = null;
+        base.Dispose();
+    }
+
     static void Seconds(int count)
     {
         for (int i = 0; i < count; i++) PlayerLoop.Step(1f);
@@ -75,7 +81,7 @@ public class AdNetworkTests : EngineTest
     [Fact]
     public void SkyRocketTargetsTheAccountAndReportsBurstlysEvents()
     {
-        AccountPortal.CurrentAccountFacebookAge = 25;
+        AccountPortal.CurrentAccountFacebookBirthday = DateTimeLib.BrivotraTime.AddYears(-25).AddDays(-1).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
         AccountPortal.CurrentAccountFacebookGender = "f";
         SkyRocket.Instance.UpdateAllPlacementTargetingParams("level=3");
         Assert.Equal("appversion=" + SoftwareVersion.CurrentVersionString + ",age=25,gender='f',level=3", BurstlyAds.Targeting["ending"]);
