@@ -2,5 +2,5 @@
 /// Kinds of alerts shown to the player.
 /// </summary>
 public enum AlertType {
-	MobileDataCharge,
+	_3GDataUse,
 }
