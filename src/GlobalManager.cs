@@ -20,6 +20,7 @@ public class GlobalManager : MonoBehaviour
 
     void Start()
     {
+        Meldania.PushNotification.OneSignalService.InitOneSigService();
         Resolve();
     }
 
