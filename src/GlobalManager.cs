@@ -35,6 +35,13 @@ public class GlobalManager : MonoBehaviour
     void OnServerResolved()
     {
         Debug.Log("Server resolved: " + ServerSettings.ResolvedServerEndPoint[0] + " and " + ServerSettings.ResolvedServerEndPoint[1]);
+        AccountSync.Sync((response) =>
+        {
+            if (!response.ok)
+            {
+                MsgBox.Retry(BrivotraConfig.Instance.productName, Locale.Strings.connectionFailed, OnServerResolved);
+            }
+        }, true);
     }
 
     public UIMsgBox CreateUIMessageBox()
