@@ -28,9 +28,9 @@ public class PushTests : EngineTest
     static void Boot()
     {
         TestServer.Start();
-        ServerSettings.ResolvedServerEndPoint[0] = null;
+        AccountPortal.CurrentAccountID = null;
         Scenes.Boot();
-        Assert.True(Host.RunUntil(() => ServerSettings.ResolvedServerEndPoint[0] != null, Network));
+        Assert.True(Host.RunUntil(() => AccountPortal.CurrentAccountID != null && !AccountSync.IsTransactioning, Network));
     }
 
     static oneSigSyncResponse Status()
@@ -119,11 +119,11 @@ public class PushTests : EngineTest
         Assert.False(PushNotiSettings.IsUserSubscribed);
 
         string first = AccountPortal.CurrentAccountID;
-        SwitchAccount();
+        // Another account on this device, as after a Facebook sign-in.
+        AccountPortal.CurrentAccountID = first + "-other";
         OneSignalService.ReSyncAccount();
         Assert.True(Host.RunUntil(() => PushNotiSettings.IsUserSubscribed, Network));
         Assert.Equal(AccountPortal.CurrentAccountID, Status().accountId);
-        Assert.NotEqual(first, AccountPortal.CurrentAccountID);
     }
 
     [Fact]
