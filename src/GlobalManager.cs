@@ -16,6 +16,7 @@ public class GlobalManager : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
         ServerSettings.Initialize();
+        VIPManagerInstance.Instance.Init(gameObject);
     }
 
     void Start()

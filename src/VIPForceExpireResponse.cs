@@ -1,4 +1,3 @@
-using MiniJSON;
 
 /// <summary>
 /// Force-expire reply carries no fields of its own.

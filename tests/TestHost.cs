@@ -19,6 +19,15 @@ public abstract class EngineTest : IDisposable
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
     }
 
+    /// <summary>Boots the game against the server stand-in until the account is synced.</summary>
+    protected static void BootToSyncedAccount()
+    {
+        TestServer.Start();
+        ServerSettings.ResolvedServerEndPoint[0] = ServerSettings.ResolvedServerEndPoint[1] = null;
+        Scenes.Boot();
+        Assert.True(Host.RunUntil(() => ServerSettings.ResolvedServerEndPoint[0] != null && !AccountSync.IsTransactioning && !TableBase.IsAnyTableTransactioning));
+    }
+
     public virtual void Dispose()
     {
         // A sync or scan still in flight ends before the world does, so no busy flag outlives the test.

@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class RewardsTests : EngineTest
+{
+    static UIMsgBox Box()
+    {
+        return UnityEngine.Object.FindObjectOfType<UIMsgBox>();
+    }
+
+    static void Click(UIMsgBox box, int button)
+    {
+        box.GetComponentsInChildren<MsgBoxItem>(true)[button].SendMessage("Call");
+        Host.Frames(15);
+    }
+
+    [Fact]
+    public void GoodSerialSyncsThenShowsSuccessAndBadOneShowsTheServersMessage()
+    {
+        BootToSyncedAccount();
+        int coins = AccountPortal.CurrentAccountThapCoin;
+        SerialSubmitResponse done = null;
+        SerialSubmit.Submit("COINS100", (r) => done = r);
+        Assert.True(Host.RunUntil(() => Box() != null));
+        Assert.Equal(coins + 100, AccountPortal.CurrentAccountThapCoin);
+        Assert.Equal(Locale.Strings.success, Box().title.text);
+        Assert.Null(done);
+        Click(Box(), 0);
+        Assert.True(done.ok);
+
+        done = null;
+        SerialSubmit.Submit("COINS100", (r) => done = r);
+        Assert.True(Host.RunUntil(() => Box() != null));
+        Assert.Equal("This serial code has already been used.", Box().message.text);
+        Click(Box(), 0);
+        Assert.False(done.ok);
+        Assert.Equal(coins + 100, AccountPortal.CurrentAccountThapCoin);
+    }
+
+    [Fact]
+    public void SerialIsRefusedWhileASyncRuns()
+    {
+        BootToSyncedAccount();
+        AccountSync.Sync((s) => { }, false);
+        SerialSubmitResponse refused = null;
+        Assert.Null(SerialSubmit.Submit("GEMS50", (r) => refused = r));
+        Assert.True(refused.error);
+    }
+
+    [Fact]
+    public void RedeemCreditsOnlyWhatTheStoreConfirmsOneAtATime()
+    {
+        BootToSyncedAccount();
+        int points = AccountPortal.CurrentAccountThapPoint;
+        var replies = new List<RedeemResponse>();
+        try
+        {
+            RedeemService.Purchase("t1", "tp_100", "receipt", false, replies.Add);
+            RedeemService.Purchase("t2", "tp_100", "receipt", false, replies.Add);
+            Assert.True(replies[0].error);
+            Assert.True(Host.RunUntil(() => replies.Count == 2));
+            Assert.True(replies[1].error);
+            Assert.Equal(points, AccountPortal.CurrentAccountThapPoint);
+
+            GameServer.RewardScripts.AcceptReceipts = true;
+            RedeemService.Purchase("t3", "tp_100", "receipt", false, replies.Add);
+            Assert.True(Host.RunUntil(() => replies.Count == 3));
+            Assert.Equal(points + 100, AccountPortal.CurrentAccountThapPoint);
+
+            RedeemService.Purchase("t4", "vip_30d", "receipt", false, replies.Add);
+            Assert.True(Host.RunUntil(() => replies.Count == 4));
+            Assert.True(VIPManagerInstance.Instance.IsActive());
+            Assert.InRange(VIPManagerInstance.Instance.TimeRemain(), 30 * 86400 - 60, 30 * 86400);
+
+            // Neither a point nor a VIP product: the request goes to the server root and fails.
+            RedeemService.Purchase("t5", "unknown", "receipt", false, replies.Add);
+            Assert.True(Host.RunUntil(() => replies.Count == 5));
+            Assert.True(replies[4].error);
+        }
+        finally
+        {
+            GameServer.RewardScripts.AcceptReceipts = false;
+            VIPManagerInstance.Instance.UpdateExpireTime(0);
+        }
+    }
+
+    [Fact]
+    public void VipExtendChargesAndForceExpireEnds()
+    {
+        BootToSyncedAccount();
+        int points = AccountPortal.CurrentAccountThapPoint;
+        VIPManagerInstance.Instance.Extend(AccountPortal.CurrentAccountID, "vip_7d");
+        Assert.True(Host.RunUntil(() => VIPManagerInstance.Instance.IsActive()));
+        Assert.Equal(7 * 86400, VIPManagerInstance.Instance.extensionTime);
+        ResponseBase expired = null;
+        VIPManagerInstance.Instance.ForceExpire(AccountPortal.CurrentAccountID, (r) => expired = r);
+        Assert.True(Host.RunUntil(() => expired != null));
+        Assert.False(VIPManagerInstance.Instance.IsActive());
+        AccountSync.Sync((s) => { }, false);
+        Assert.True(Host.RunUntil(() => !AccountSync.IsTransactioning));
+        Assert.Equal(points - 300, AccountPortal.CurrentAccountThapPoint);
+    }
+
+    [Fact]
+    public void CountdownTurnsVipOffAndANewerTimeReplacesTheOlder()
+    {
+        var manager = new VIPManager();
+        var go = new GameObject("GlobalManager");
+        manager.Init(go);
+        var badge = new GameObject("Badge").AddComponent<VipSprite>();
+        badge.sprite = badge.gameObject.AddComponent<UISprite>();
+        var events = new List<bool>();
+        manager.OnVIPEvent += (s, e) => events.Add(e.active);
+
+        manager.UpdateExpireTime(2);
+        Host.Frames(30);
+        manager.UpdateExpireTime(5);
+        Host.Frames(60);
+        Assert.True(manager.IsActive());
+        Host.Frames(100);
+        Assert.False(manager.IsActive());
+        Assert.Equal(new[] { true, true, false }, events);
+    }
+
+    [Fact]
+    public void VipTimeTexts()
+    {
+        var manager = new VIPManager();
+        manager.UpdateExpireTime(90061);
+        Assert.Equal("1d 1h 1m 1s", manager.TimeRemainText());
+        manager.UpdateExpireTime(59);
+        Assert.Equal("", manager.TimeRemainText());
+        Assert.Equal("3 " + Locale.Strings.vip_hours, VIPHelper.ToVIPTimeString(2.5f));
+        Assert.Equal("1 " + Locale.Strings.minute, VIPHelper.ToVIPTimeString(0.001f));
+        Assert.Equal("2 " + Locale.Strings.vip_days, VIPHelper.ToVIPTimeString(36f));
+        Assert.Equal("0", VIPHelper.ToVIPTimeString(0f));
+    }
+}
