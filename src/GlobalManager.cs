@@ -16,6 +16,7 @@ public class GlobalManager : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
         ServerSettings.Initialize();
+        VIPManagerInstance.Instance.Init(gameObject);
         gameObject.AddComponent<ChartboostAd>();
         gameObject.AddComponent<RevMobAd>();
         gameObject.AddComponent<SkyRocket>();
@@ -24,6 +25,7 @@ public class GlobalManager : MonoBehaviour
 
     void Start()
     {
+        Meldania.PushNotification.OneSignalService.InitOneSigService();
         Resolve();
     }
 

@@ -20,6 +20,7 @@ public class AdNetworkTests : EngineTest
     public override void Dispose()
     {
         AccountPortal.CurrentAccountFacebookBirthday = AccountPortal.CurrentAccountFacebookGender = null;
+        BrivotraConfig.Instance.forceRegion = null;
         base.Dispose();
     }
 
@@ -121,5 +122,21 @@ public class AdNetworkTests : EngineTest
         Assert.Empty(results);
         skyRocket.BurstlyCallback("loading|16|extra");
         Assert.Equal(new[] { true }, results);
+    }
+
+    [Fact]
+    public void AdSettingsAnswerTheActiveRegionsIdsAndSynAdOldItsFixedOnes()
+    {
+        BrivotraConfig.Instance.forceRegion = "TH";
+        Assert.Equal("YOUR_POKKT_TH_APPLICATION_ID", PokktSettings.GetApplicationId());
+        Assert.Equal("YOUR_VUNGLE_TH_SECURITY_KEY", VungleSettings.GetSecurityKey());
+        Assert.Equal("th_ending", UnityAdSettings.GetPlacementName(AdLocation.Ending, true));
+        Assert.Null(UnityAdSettings.GetPlacementName(AdLocation.Splash, false));
+        BrivotraConfig.Instance.forceRegion = "XX";
+        Assert.Equal("YOUR_POKKT_G_SECURITY_KEY", PokktSettings.GetSecurityKey());
+        Assert.Equal("YOUR_VUNGLE_G_APP_ID", VungleSettings.GetApplicationId());
+
+        Assert.Equal("00006", SynAdSettingsOld.GetAdUnitId(AdLocation.Loading));
+        Assert.Null(SynAdSettingsOld.GetAdUnitId(AdLocation.UnknownLocation));
     }
 }
