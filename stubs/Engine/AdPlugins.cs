@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static class AdPlugins
 {
-    /// <summary>(host) Seconds the native side takes to load an ad.</summary>
+    /// <summary>Seconds the native side takes to load an ad.</summary>
     public const float LoadSeconds = 0.1f;
 
     /// <summary>(host) Set to make every ad request fail.</summary>
