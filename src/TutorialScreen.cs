@@ -53,15 +53,15 @@ public class TutorialScreen : MonoBehaviour
 		}
 
 		SequenceData.Start();
-		// MidiFile parses from the reader in its constructor, so the reader and stream can be
-		// closed before MidiLoader uses the parsed file.
+		// MidiFile parses the stream in its constructor, so the reader and stream can be
+		// closed before MidiConvert uses the parsed file.
 		MemoryStream stream = new MemoryStream(midi.bytes);
 		BinaryReader reader = new BinaryReader(stream);
-		NAudio.Midi.MidiFile midiFile = new NAudio.Midi.MidiFile(reader, false);
+		NAudio.Midi.MidiFile midiFile = new NAudio.Midi.MidiFile(stream, false);
 		reader.Close();
 		stream.Close();
 		stream.Dispose();
-		MidiLoader.Load(midiFile, false);
+		MidiConvert.Convert(midiFile);
 		SetNote.Apply(null);
 		// Set after loading so these are the values in effect: 60 / 122 gives about 0.492 per
 		// beat.
