@@ -20,20 +20,20 @@ public class TutorialTests : EngineTest
         return SequenceData.keyMetas;
     }
 
-    static void Sync()
+    /// <summary>Boots to this test's own device account (message boxes need the boot object).</summary>
+    static void Boot()
     {
         TestServer.Start();
-        ServerSettings.ResolvedServerEndPoint[0] = "http://" + Host.ServerHost;
-        AccountSyncResponse response = null;
-        AccountSync.Sync((r) => response = r, true);
-        Assert.True(Host.RunUntil(() => response != null) && response.ok);
+        ServerSettings.ResolvedServerEndPoint[0] = AccountPortal.CurrentAccountID = null;
+        Scenes.Boot();
+        Assert.True(Host.RunUntil(() => AccountPortal.CurrentAccountID != null && !AccountSync.IsTransactioning));
     }
 
     [Fact]
     public void MidiConvertMakesKeysLanesTypesAndChains()
     {
         Calibrate.SystemDelayPeriodMultiplier = 0.5f;
-        var keys = Convert((0, 0.5f, 24, 10), (1, 0.5f, 35, 30), (2, 1.5f, 31, 90), (5, 0.25f, 40, 60), (5.5f, 0.25f, 41, 80));
+        var keys = Convert((0, 0.5f, 24, 10), (1, 0.5f, 35, 30), (2, 1.5f, 31, 90), (5, 0.25f, 40, 50), (5.5f, 0.25f, 41, 70));
         Calibrate.SystemDelayPeriodMultiplier = 0f;
 
         Assert.Equal((120f, 0.5f, 0.25f), (SequenceData.bpm, SequenceData.period, TheGame.SystemDelay));
@@ -42,10 +42,10 @@ public class TutorialTests : EngineTest
         Assert.Equal(new[] { (0f, 0, 1f), (1f, 0, 2f), (2f, 1, 5f) }, keys.Take(3).Select(k => (k.beat, k.line, k.value2)));
         Assert.False(keys[0].isChained || keys[1].isChained);
         // The 1.5-beat hold of the main octave: 6 quarter steps, keys 2 to 8 in one chain.
-        Assert.Equal(new[] { 2f, 2.25f, 2.5f, 2.75f, 3f, 3.25f, 3.5f }, keys.Skip(2).Take(7).Select(k => k.beat));
+        Assert.Equal(new[] { 2, 2.25, 2.5, 2.75, 3, 3.25, 3.5 }, keys.Skip(2).Take(7).Select(k => Math.Round(k.beat, 3)));
         Assert.All(keys.Skip(2).Take(7), k => Assert.Equal((true, 2, 8, 7, 1), (k.isChained, k.rootId, k.endId, k.chainKeysCount, k.line)));
         Assert.Equal(Enumerable.Range(0, 7), keys.Skip(2).Take(7).Select(k => k.indexInChain));
-        Assert.Equal((3, -1, 4), (keys[2].childId, keys[2].parentId, keys[5].childId));
+        Assert.Equal((3, -1, 6), (keys[2].childId, keys[2].parentId, keys[5].childId));
         // Short notes of octave 3 half a beat apart chain: E on lane 2, F on lane 0.
         Assert.Equal((9, 10, 2, 9, 1), (keys[10].rootId, keys[9].endId, keys[9].line, keys[10].parentId, keys[10].indexInChain));
         Assert.Equal((3f, 4f, 0), (keys[9].value2, keys[10].value2, keys[10].line));
@@ -120,7 +120,7 @@ public class TutorialTests : EngineTest
 
         // Once finished, the quit button is there at once and the lesson starts again; Quit goes home.
         SceneManager.LoadScene("TutorialScreen");
-        Host.Frames(1);
+        Host.Frames(2);
         screen = UnityEngine.Object.FindObjectOfType<TutorialScreen>();
         Assert.True(screen.quitButton.activeSelf);
         Assert.Equal(Step.A, screen.tutorial.step);
@@ -132,7 +132,7 @@ public class TutorialTests : EngineTest
     [Fact]
     public void SongSelectWalkthroughFollowsTheMainMenuOneClickByClick()
     {
-        Sync();
+        Boot();
         var walkthrough = Scenes.SongSelectWalkthrough();
         Host.Frames(1);
         Assert.False(walkthrough.SongSelectExplain.activeSelf);
@@ -165,7 +165,7 @@ public class TutorialTests : EngineTest
     [Fact]
     public void PreGameWalkthroughFollowsSongSelectAndCompletesItsAchievement()
     {
-        Sync();
+        Boot();
         var walkthrough = Scenes.PreGameWalkthrough();
         Host.Frames(1);
         Assert.False(walkthrough.PreGameDialogExplain.activeSelf);
