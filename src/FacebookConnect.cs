@@ -24,6 +24,9 @@ public class FacebookConnect : MonoBehaviour {
 	/// </summary>
 	private float processingTimeout = 10f;
 
+	private string agerangeMin;
+	private string agerangeMax;
+
 	//
 	// プロパティ
 	//
@@ -105,6 +108,17 @@ public class FacebookConnect : MonoBehaviour {
 		// Always replaces any running session with a fresh instance and a full timeout.
 		CreateInstance().ReauthorizePublishPermission(callback, "publish_actions");
 	}
+
+	/// <summary>
+	/// 読み取り権限でログイン.
+	/// </summary>
+	public static void LogIn(System.Action<FacebookConnectResult> callback) {
+		CreateInstance().DoLogIn(callback, "public_profile", "email", "user_birthday");
+	}
+
+	public static void LogOut() {
+		FB.LogOut();
+	}
 	/// <param name="dialogType">ダイアログの種類.</param>
 	/// <param name="parameters">AppRequest用パラメータ.通常変更しない</param>
 	public static void ShowDialog(string dialogType, Dictionary<string, string> parameters) {
@@ -157,12 +171,28 @@ public class FacebookConnect : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// コールバックを登録し、処理中にする.
+	/// コールバックを登録し、処理中にして、ログインする.
 	/// </summary>
 	private void DoLogIn(System.Action<FacebookConnectResult> callback, params string[] permissions) {
 
 		this.callback = callback;
 		this.processing = true;
+
+		FB.LogInWithReadPermissions(permissions, (result) => {
+			// A session that timed out or was replaced has already answered.
+			if(!processing) {
+				return;
+			}
+			if(result.Cancelled || !string.IsNullOrEmpty(result.Error)) {
+				ErrorCallback(result.Cancelled ? "Cancelled" : result.Error, false, false);
+				return;
+			}
+			var me = new Dictionary<string, object>(result.ResultDictionary);
+			var ageRange = me.ContainsKey("age_range") ? (Dictionary<string, object>)me["age_range"] : new Dictionary<string, object>();
+			agerangeMin = GetFacebookProperty(ageRange, "min");
+			agerangeMax = GetFacebookProperty(ageRange, "max");
+			SuccessCallback(GetFacebookProperty(me, "id"), GetFacebookProperty(me, "name"), GetFacebookProperty(me, "email"), GetFacebookProperty(me, "gender"), GetFacebookProperty(me, "birthday"));
+		});
 	}
 
 	/// <summary>
@@ -204,6 +234,8 @@ public class FacebookConnect : MonoBehaviour {
 			r.email = email;
 			r.gender = gender;
 			r.birthday = birthday;
+			r.agerange_min = agerangeMin;
+			r.agerange_max = agerangeMax;
 
 			callback(r);
 		}
