@@ -86,6 +86,65 @@ public static class AccountSync
         callback(response);
     }
 
+    private const string FacebookLoginScript = "v1.3/core/fblogin.obj";
+    private const string LogoutScript = "v1.3/core/fblogout.obj";
+
+    /// <summary>
+    /// Links the Facebook user to this account; once linked, AccountPortal holds the Facebook id
+    /// and the profile fields of the log-in.
+    /// </summary>
+    public static void FacebookLogin(string fbId, FacebookConnectResult result, Action<ResponseBase> callback)
+    {
+        SendAccountScript(FacebookLoginScript, "&fid=" + Uri.EscapeDataString(fbId ?? string.Empty) + "&fbtoken=" + Uri.EscapeDataString(FacebookConnect.AccessToken ?? string.Empty), (response) =>
+        {
+            if (response.ok)
+            {
+                AccountPortal.CurrentAccountConnectedFacebookID = fbId;
+                AccountPortal.CurrentAccountFacebookGender = result.gender;
+                AccountPortal.CurrentAccountFacebookBirthday = result.birthday;
+                AccountPortal.CurrentAccountFacebookMinAge = result.agerange_min;
+                AccountPortal.CurrentAccountFacebookMaxAge = result.agerange_max;
+            }
+            callback(response);
+        });
+    }
+
+    /// <summary>
+    /// Unlinks the account's Facebook user; once unlinked, AccountPortal forgets the Facebook fields.
+    /// </summary>
+    public static void Logout(Action<ResponseBase> callback)
+    {
+        SendAccountScript(LogoutScript, string.Empty, (response) =>
+        {
+            if (response.ok)
+            {
+                AccountPortal.CurrentAccountConnectedFacebookID = null;
+                AccountPortal.CurrentAccountFacebookGender = null;
+                AccountPortal.CurrentAccountFacebookBirthday = null;
+                AccountPortal.CurrentAccountFacebookMinAge = null;
+                AccountPortal.CurrentAccountFacebookMaxAge = null;
+            }
+            callback(response);
+        });
+    }
+
+    private static void SendAccountScript(string script, string fields, Action<ResponseBase> callback)
+    {
+        ResponseBase response = new ResponseBase();
+        response.requestToken = Guid.NewGuid().ToString();
+        response.script = script;
+        string url = ServerSettings.ResolvedServerEndPoint[0] + "/" + script + "?token=" + response.requestToken + "&aid=" + Uri.EscapeDataString(AccountPortal.CurrentAccountID ?? string.Empty) + fields;
+        DatabaseHubTransaction transaction = new DatabaseHubTransaction(url);
+        response.transaction = transaction;
+        transaction.callback = (t) =>
+        {
+            response.ParseTransaction(t);
+            t.Dispose();
+            callback(response);
+        };
+        DatabaseHubWorker.Enqueue(transaction);
+    }
+
     private static void ScanTables(AccountSyncResponse response, bool includeGameTables, Action<AccountSyncResponse> callback)
     {
         List<TableBase> tables = new List<TableBase>();

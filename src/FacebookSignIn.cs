@@ -90,7 +90,7 @@ public class FacebookSignIn : MonoBehaviour
 
     public void UpdateUI()
     {
-        if (!FacebookConnect2.IsConnected)
+        if (!FacebookConnect.IsConnected)
         {
             signInFacebook.SetActive(signInEnabled);
             signOut.SetActive(false);
@@ -165,7 +165,7 @@ public class FacebookSignIn : MonoBehaviour
 
         MeldaniaAnalyticsTagManager.TrackEventFacebookSignIn();
 
-        FacebookConnect2.LogIn((r) =>
+        FacebookConnect.LogIn((r) =>
         {
             ActivityView.Hide();
 
@@ -315,7 +315,7 @@ public class FacebookSignIn : MonoBehaviour
 
         ActivityView.Show(string.Empty);
 
-        FacebookConnect2.LogOut();
+        FacebookConnect.LogOut();
 
         DisableAllColliders();
 
