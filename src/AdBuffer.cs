@@ -69,6 +69,7 @@ public class AdBuffer
 					downloadTransaction = null;
 					
 					if(!_isRequesting)return;
+					_isRequesting = false;
 					
 					if(!success)
 					{
@@ -77,8 +78,6 @@ public class AdBuffer
 					else
 					{
 					}
-					
-					_isRequesting = false;
 					
 				});
 			}

@@ -17,13 +17,11 @@ public class AdHub : MonoBehaviour {
 	
 	void Start()
 	{
+		Instance = this;
 		// AdDisplay's static methods depend on this running first.
 		AdDisplay.instance = gameObject.AddComponent<AdDisplay>();
 	}
 	
-	/// <summary>
-	/// These accessors throw until Instance is assigned.
-	/// </summary>
 	static public AdBuffer SplashBuffer
 	{
 		get {

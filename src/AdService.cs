@@ -8,7 +8,7 @@ public static class AdService
 		// A fresh token for each call, also stored on the response.
 		string requestToken = System.Guid.NewGuid().ToString();;
 		string script = "v1.3/core/adrq.obj";
-		var url = ServerSettings.ServerEndPoint+"/"+script;
+		var url = ServerSettings.ResolvedServerEndPoint[0]+"/"+script;
 		
 		url += "?"
 		+"aid="+AccountPortal.CurrentAccountID+"&"
@@ -46,7 +46,7 @@ public static class AdService
 	{
 		string requestToken = System.Guid.NewGuid().ToString();;
 		string script = "v1.3/core/adrp.obj";
-		var url = ServerSettings.ServerEndPoint+"/"+script;
+		var url = ServerSettings.ResolvedServerEndPoint[0]+"/"+script;
 		
 		// Identifies the ad using the fields from the suggest reply that produced it.
 		url += "?"

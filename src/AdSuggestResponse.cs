@@ -23,6 +23,6 @@ public class AdSuggestResponse : ResponseBase
 		var adUrl = ParseStringResult("adUrl");
 		// Compared later with the cached file size to decide whether a download is needed.
 		var sizeInBytes = ParseLongResult("sizeInBytes");
-		adSource = new AdSource(adId, adAllocationDateTime, adVersion, adLocation, adDeviceType, adFileName, adFileVersion, adUrl, sizeInBytes);
+		adSource = new AdSource(adId, adAllocationDateTime, adVersion, adLocation, adDeviceType, adFileName, adFileVersion, adUrl, sizeInBytes ?? -1);
 	}
 }

@@ -16,6 +16,7 @@ public class GlobalManager : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
         ServerSettings.Initialize();
+        gameObject.AddComponent<AdHub>();
     }
 
     void Start()
