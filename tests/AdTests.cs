@@ -57,7 +57,7 @@ public class AdTests : EngineTest
         Assert.True(Host.RunUntil(() => buffer.IsReady, Network));
         Assert.False(buffer.IsRequesting);
         // The default screen (1280x720 at 160 dpi) is a tablet: the Pepsi ad, file version 2.
-        Assert.Equal(new[] { "Splash", "Tablet", "acc1" }, new[] { AdScripts.Asks.Last()["loc"], AdScripts.Asks.Last()["dty"], AdScripts.Asks.Last()["aid"] });
+        Assert.Equal(new[] { "Splash", "Tablet", AccountPortal.CurrentAccountID }, new[] { AdScripts.Asks.Last()["loc"], AdScripts.Asks.Last()["dty"], AdScripts.Asks.Last()["aid"] });
         var cached = Path.Combine(ClientSettings.CacheAdAssetsLocation, "pepsiad_2.unity3d");
         Assert.Equal(File.ReadAllBytes(Path.Combine(Data.Folder("files"), "ads", "pepsiad.unity3d")), File.ReadAllBytes(cached));
 
