@@ -24,13 +24,13 @@ public class AdTests : EngineTest
 
     static int asks, reports;
 
-    // Boots the game (GlobalManager adds AdHub) and waits for the server and AdHub.Instance.
+    // Boots the game (GlobalManager adds AdHub) and waits for the synced account and AdHub.Instance.
     static void Boot()
     {
         TestServer.Start();
-        ServerSettings.ResolvedServerEndPoint[0] = null;
+        ServerSettings.ResolvedServerEndPoint[0] = AccountPortal.CurrentAccountID = null;
         Scenes.Boot();
-        Assert.True(Host.RunUntil(() => ServerSettings.ResolvedServerEndPoint[0] != null && AdHub.Instance != null, Network));
+        Assert.True(Host.RunUntil(() => AccountPortal.CurrentAccountID != null && !AccountSync.IsTransactioning && AdHub.Instance != null, Network));
         asks = AdScripts.Asks.Count;
         reports = AdScripts.Reports.Count;
     }
