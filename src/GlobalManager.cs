@@ -22,6 +22,7 @@ public class GlobalManager : MonoBehaviour
 
     void Start()
     {
+        Meldania.PushNotification.OneSignalService.InitOneSigService();
         Resolve();
     }
 
