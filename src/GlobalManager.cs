@@ -17,6 +17,7 @@ public class GlobalManager : MonoBehaviour
         DontDestroyOnLoad(gameObject);
         ServerSettings.Initialize();
         VIPManagerInstance.Instance.Init(gameObject);
+        gameObject.AddComponent<AdHub>();
     }
 
     void Start()

@@ -102,7 +102,7 @@ public class FacebookTests : EngineTest
         Assert.Equal("Unknown 0 0", Demography());
         Assert.Equal("True False Guest", Ui());
         Assert.Same(panel.profilePicture.guestPicture, panel.profilePicture.picture.mainTexture);
-        Assert.Empty(Directory.GetFiles(Download.FacebookProfilePictureCacheFolder));
+        Assert.False(Directory.Exists(Download.FacebookProfilePictureCacheFolder) && Directory.GetFiles(Download.FacebookProfilePictureCacheFolder).Length > 0);
     }
 
     [Fact]
