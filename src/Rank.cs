@@ -1,0 +1,8 @@
+public enum Rank
+{
+    None,
+    C,
+    B,
+    A,
+    S
+}

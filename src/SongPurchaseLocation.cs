@@ -1,0 +1,7 @@
+/// <summary>
+/// Where a song purchase dialog was opened, sent with the purchase analytics.
+/// </summary>
+public enum SongPurchaseLocation
+{
+    None
+}
