@@ -16,10 +16,12 @@ public class GlobalManager : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
         ServerSettings.Initialize();
+        VIPManagerInstance.Instance.Init(gameObject);
     }
 
     void Start()
     {
+        Meldania.PushNotification.OneSignalService.InitOneSigService();
         Resolve();
     }
 
