@@ -16,10 +16,13 @@ public class GlobalManager : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
         ServerSettings.Initialize();
+        VIPManagerInstance.Instance.Init(gameObject);
+        gameObject.AddComponent<AdHub>();
     }
 
     void Start()
     {
+        Meldania.PushNotification.OneSignalService.InitOneSigService();
         Resolve();
     }
 
