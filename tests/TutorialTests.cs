@@ -10,6 +10,17 @@ using Step = BasicGamePlayTutorial.Step;
 
 public class TutorialTests : EngineTest
 {
+    // The lessons play 3-key Easy; other tests expect the mode they found.
+    readonly Lane mode = TheGame.Mode;
+    readonly Difficulty difficulty = TheGame.Difficulty;
+
+    public override void Dispose()
+    {
+        TheGame.Mode = mode;
+        TheGame.Difficulty = difficulty;
+        base.Dispose();
+    }
+
     static List<KeyMeta> Convert(params (float beat, float beats, int note, int velocity)[] notes)
     {
         string path = Path.Combine(Application.persistentDataPath, "chart.mid");
