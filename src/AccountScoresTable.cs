@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The current account's trophy counts per product, mode, lanes and difficulty; the range key
-/// "ScoreId" is productId_Mode_Lane_Difficulty, e.g. "song_tp_Standard_" + lane + "_" + difficulty (Mode is
-/// "Standard" or "Brivotra", Lane and Difficulty are the enum names).
+/// "ScoreId" is productId_Mode_Lanes_Difficulty as the score submit sends them, e.g.
+/// "song_tp_Standard_4K_Normal" (Mode is "Standard" or "Brivotra").
 /// </summary>
 public class AccountScoresTable : TableBase
 {
@@ -15,17 +15,17 @@ public class AccountScoresTable : TableBase
     }
     public static AccountScoresTable Instance { get; private set; }
 
-    public int GetClearCount(bool isBrivotraMode, string productId, Enum lane, Enum difficulty)
+    public int GetClearCount(bool isBrivotraMode, string productId, Lane lane, Difficulty difficulty)
     {
         return GetCount(isBrivotraMode, productId, lane, difficulty, "ClearCount");
     }
 
-    public int GetAllComboCount(bool isBrivotraMode, string productId, Enum lane, Enum difficulty)
+    public int GetAllComboCount(bool isBrivotraMode, string productId, Lane lane, Difficulty difficulty)
     {
         return GetCount(isBrivotraMode, productId, lane, difficulty, "AllComboCount");
     }
 
-    public int GetAllPerfectOrBrivotraCount(bool isBrivotraMode, string productId, Enum lane, Enum difficulty)
+    public int GetAllPerfectOrBrivotraCount(bool isBrivotraMode, string productId, Lane lane, Difficulty difficulty)
     {
         return GetCount(isBrivotraMode, productId, lane, difficulty, "AllPerfectOrBrivotraCount");
     }
@@ -38,9 +38,9 @@ public class AccountScoresTable : TableBase
         TakeRecords(json, "scores", version);
     }
 
-    private int GetCount(bool isBrivotraMode, string productId, Enum lane, Enum difficulty, string name)
+    private int GetCount(bool isBrivotraMode, string productId, Lane lane, Difficulty difficulty, string name)
     {
-        string scoreId = productId + "_" + (isBrivotraMode ? "Brivotra" : "Standard") + "_" + lane + "_" + difficulty;
+        string scoreId = productId + "_" + (isBrivotraMode ? "Brivotra" : "Standard") + "_" + GameModeKeys.GetModeString(lane) + "_" + difficulty;
         DdbItem score = ddbTable.GetItem(AccountPortal.CurrentAccountID, scoreId);
         int count;
         return score != null && int.TryParse(score.GetAttribute(name), out count) ? count : 0;

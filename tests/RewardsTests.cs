@@ -17,6 +17,41 @@ public class RewardsTests : EngineTest
     }
 
     [Fact]
+    public void ScoreSubmitUpdatesScoresExpCoinsAndPlaylistsOneAtATime()
+    {
+        BootToSyncedAccount();
+        int exp = AccountPortal.CurrentAccountExp, coins = AccountPortal.CurrentAccountThapCoin;
+        var replies = new List<ScoreSubmitResponse>();
+        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_free", "p1", Lane._4Key, Difficulty.Normal, 9000, 120, 120, 100f, false, replies.Add);
+        Assert.Null(ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_free", "p2", Lane._4Key, Difficulty.Normal, 1, 1, 1, 1f, false, replies.Add));
+        Assert.True(replies[0].error);
+        Assert.True(Host.RunUntil(() => replies.Count == 2));
+        Assert.Equal(1, AccountScoresTable.Instance.GetAllPerfectOrBrivotraCount(false, "song_free", Lane._4Key, Difficulty.Normal));
+        Assert.Equal(0, AccountScoresTable.Instance.GetClearCount(false, "song_free", Lane._3Key, Difficulty.Normal));
+        Assert.Equal(new[] { exp + 10, coins + 5 }, new[] { AccountPortal.CurrentAccountExp, AccountPortal.CurrentAccountThapCoin });
+        Assert.True(AccountPlaylistTable.Instance.HasPlaylist("pl_starter"));
+
+        // A failed play counts nothing; a cleared second song opens the playlist's third slot.
+        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_free", "p3", Lane._4Key, Difficulty.Normal, 10, 1, 0, 5f, true, replies.Add);
+        Assert.True(Host.RunUntil(() => replies.Count == 3));
+        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_tp", "p4", Lane._4Key, Difficulty.Hard, 10, 1, 0, 5f, false, replies.Add);
+        Assert.True(Host.RunUntil(() => replies.Count == 4));
+        Assert.Equal(1, AccountScoresTable.Instance.GetClearCount(false, "song_free", Lane._4Key, Difficulty.Normal));
+        Assert.Equal(3, replies[3].playlistMaxSlot["pl_starter"]);
+        Assert.Equal("song_tc", replies[3].playlistNextLevel["pl_starter"]);
+    }
+
+    [Fact]
+    public void GetFreeVipOpensTheShopOnVip()
+    {
+        Scenes.PlayScreen();
+        var button = new GameObject("GetFreeVIP").AddComponent<GetFreeVIP>();
+        button.SendMessage("ClickGetFreeVIP");
+        Assert.True(EasyShopDialog.Instance.window.activeSelf);
+        Assert.Equal(EasyShopType.VIP, EasyShopDialog.Instance.shownType);
+    }
+
+    [Fact]
     public void GoodSerialSyncsThenShowsSuccessAndBadOneShowsTheServersMessage()
     {
         BootToSyncedAccount();
