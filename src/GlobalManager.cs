@@ -17,10 +17,12 @@ public class GlobalManager : MonoBehaviour
         DontDestroyOnLoad(gameObject);
         ServerSettings.Initialize();
         VIPManagerInstance.Instance.Init(gameObject);
+        gameObject.AddComponent<AdHub>();
     }
 
     void Start()
     {
+        Meldania.PushNotification.OneSignalService.InitOneSigService();
         Resolve();
     }
 

@@ -4,7 +4,7 @@ using System;
 /// The note speed multiplier: steps through a set of speeds, can be fixed to one speed (the
 /// arrows then do nothing) and tells its listeners (old speed, new speed, isFixed) of every
 /// change. Apply writes the speed in effect to TheGame; with applyOnChange every change is
-/// written at once.
+/// written at once. The gameplay renderer reads Speed (1 until set up or fixed).
 /// </summary>
 public class SpeedMultiplierController
 {
@@ -23,7 +23,7 @@ public class SpeedMultiplierController
     private bool isFixed;
     private Action<float, float, bool> listeners;
 
-    public SpeedMultiplierController(bool applyOnChange)
+    public SpeedMultiplierController(bool applyOnChange = false)
     {
         this.applyOnChange = applyOnChange;
     }
