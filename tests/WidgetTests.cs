@@ -21,7 +21,7 @@ public class WidgetTests : EngineTest
     /// <summary>Local score records, as a score submit leaves them: clear, all-combo, all-perfect counts.</summary>
     static void Scores(string productId, Lane lane, Difficulty difficulty, int clear, int combo, int perfect)
     {
-        var record = new Dictionary<string, object> { { "AccountId", AccountPortal.CurrentAccountID }, { "ScoreId", productId + "_Standard_" + lane + "_" + difficulty }, { "ClearCount", clear }, { "AllComboCount", combo }, { "AllPerfectOrBrivotraCount", perfect } };
+        var record = new Dictionary<string, object> { { "AccountId", AccountPortal.CurrentAccountID }, { "ScoreId", productId + "_Standard_" + GameModeKeys.GetModeString(lane) + "_" + difficulty }, { "ClearCount", clear }, { "AllComboCount", combo }, { "AllPerfectOrBrivotraCount", perfect } };
         AccountScoresTable.Instance.SetRecordLocal(null, new Dictionary<string, object> { { "scores", new List<object> { record } } });
     }
 
@@ -167,7 +167,6 @@ public class WidgetTests : EngineTest
         // No 5K chart, no product: nothing happens.
         foreach (TrophySetMeta ignored in new[] { new TrophySetMeta { productId = "song_charts", lanes = Lane._5Key }, new TrophySetMeta { productId = "" } })
         {
-            set.Set(new TrophySetMeta { productId = "song_charts" });
             set.meta = ignored;
             set.SendMessage("OnClick");
             Host.Frames(2);
