@@ -55,13 +55,10 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; internal set; }
-        public int samples { get; internal set; }
-        public int channels { get; internal set; }
-        public int frequency { get; internal set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
         }
 
         /// <summary>A clip from a WAV file's header (length from its data size); other formats get length 0.</summary>
@@ -70,12 +67,9 @@ namespace UnityEngine
             var clip = new AudioClip { name = name };
             if (data.Length >= 44 && Encoding.ASCII.GetString(data, 0, 4) == "RIFF")
             {
-                clip.channels = BitConverter.ToInt16(data, 22);
-                clip.frequency = BitConverter.ToInt32(data, 24);
                 int bytesPerSecond = BitConverter.ToInt32(data, 28);
                 int dataSize = BitConverter.ToInt32(data, 40);
                 clip.length = bytesPerSecond > 0 ? (float)dataSize / bytesPerSecond : 0f;
-                clip.samples = (int)(clip.length * clip.frequency);
             }
             return clip;
         }
@@ -88,7 +82,6 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
 
         /// <summary>Playback position: advances with Time.time while playing; settable to seek.</summary>
@@ -212,11 +205,6 @@ namespace UnityEngine
             }
         }
 
-        public static AssetBundle LoadFromMemory(byte[] binary)
-        {
-            return FromZip(binary);
-        }
-
         public Object[] LoadAll()
         {
             return assets.Where(a => !a.destroyed).ToArray();
@@ -278,11 +266,6 @@ namespace UnityEngine
             return Values.TryGetValue(key, out object v) && v is long l ? (int)l : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out object v) && v is double d ? (float)d : defaultValue;
-        }
-
         public static void SetString(string key, string value)
         {
             Set(key, value);
@@ -293,11 +276,6 @@ namespace UnityEngine
             Set(key, (long)value);
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, (double)value);
-        }
-
         public static bool HasKey(string key)
         {
             return Values.ContainsKey(key);
@@ -306,12 +284,6 @@ namespace UnityEngine
         public static void DeleteKey(string key)
         {
             if (Values.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
         }
 
         public static void Save()

@@ -10,16 +10,6 @@ namespace UnityEngine
             Write(message, LogType.Log);
         }
 
-        public static void LogWarning(object message)
-        {
-            Write(message, LogType.Warning);
-        }
-
-        public static void LogError(object message)
-        {
-            Write(message, LogType.Error);
-        }
-
         public static void LogException(Exception exception)
         {
             Write(exception, LogType.Exception);
@@ -43,7 +33,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static string deviceModel { get; set; } = "Desktop";
 
         /// <summary>Made once for this machine and kept in persistentDataPath, as a device id would be.</summary>
         public static string deviceUniqueIdentifier
@@ -71,18 +60,6 @@ namespace UnityEngine
                 random = new System.Random(value);
             }
         }
-
-        public static int Range(int min, int max)
-        {
-            return max <= min ? min : random.Next(min, max);
-        }
-
-        public static float Range(float min, float max)
-        {
-            return min + (float)random.NextDouble() * (max - min);
-        }
-
-        public static float value { get { return (float)random.NextDouble(); } }
     }
 
     public static class Mathf
@@ -92,22 +69,11 @@ namespace UnityEngine
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int i) { return Math.Abs(i); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
-        public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
-        public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
         public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
         public static float Min(float a, float b) { return a < b ? a : b; }
-        public static int Min(int a, int b) { return a < b ? a : b; }
-        public static float Max(float a, float b) { return a > b ? a : b; }
-        public static int Max(int a, int b) { return a > b ? a : b; }
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float Log10(float f) { return (float)Math.Log10(f); }
-        public static float Log(float f) { return (float)Math.Log(f); }
-        public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
     }
@@ -123,7 +89,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2 zero { get { return new Vector2(0f, 0f); } }
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
 
         public override string ToString()
@@ -158,11 +123,6 @@ namespace UnityEngine
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
-        {
-            return a + (b - a) * t;
-        }
-
         public override bool Equals(object other) { return other is Vector3 v && this == v; }
         public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
 
@@ -188,12 +148,7 @@ namespace UnityEngine
         }
 
         public static Color white { get { return new Color(1f, 1f, 1f); } }
-        public static Color black { get { return new Color(0f, 0f, 0f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
-        public static Color grey { get { return gray; } }
-        public static Color red { get { return new Color(1f, 0f, 0f); } }
-        public static Color green { get { return new Color(0f, 1f, 0f); } }
-        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
         public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
         public static bool operator !=(Color x, Color y) { return !(x == y); }
@@ -243,6 +198,5 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
     }
 }

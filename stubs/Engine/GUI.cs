@@ -79,14 +79,6 @@ namespace UnityEngine
         {
         }
 
-        public static void BeginVertical(params GUILayoutOption[] options)
-        {
-        }
-
-        public static void EndVertical()
-        {
-        }
-
         public static GUILayoutOption Width(float width)
         {
             return new GUILayoutOption("width " + width);

@@ -64,17 +64,6 @@ namespace UnityEngine
             PlayerLoop.pendingDestroys.Add(obj);
         }
 
-        public static void Destroy(Object obj, float seconds)
-        {
-            if (IsNull(obj)) return;
-            PlayerLoop.timers.Add(new PlayerLoop.Timer { due = Time.time + seconds, run = () => Destroy(obj), owner = null });
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            PlayerLoop.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -183,11 +172,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (var type in components) AddComponent(type);
-        }
-
         internal GameObject(string name, bool awake)
         {
             this.name = name;
@@ -282,11 +266,6 @@ namespace UnityEngine
             return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentsInChildren<T>().FirstOrDefault();
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var found = new List<T>();
@@ -354,21 +333,6 @@ namespace UnityEngine
             return gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return gameObject.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return gameObject.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return gameObject.GetComponentInChildren<T>();
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -392,7 +356,6 @@ namespace UnityEngine
 
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Vector3 localEulerAngles { get; set; }
 
         public Vector3 position
         {
@@ -409,18 +372,6 @@ namespace UnityEngine
         public Transform root
         {
             get { return parentTransform == null ? this : parentTransform.root; }
-        }
-
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
-        public Transform Find(string childName)
-        {
-            return children.FirstOrDefault(c => c.name == childName);
         }
 
         public void SetParent(Transform newParent)
@@ -505,25 +456,6 @@ namespace UnityEngine
             PlayerLoop.timers.Add(new PlayerLoop.Timer { due = Time.time + time, owner = this, method = methodName, run = () => PlayerLoop.Call(this, methodName) });
         }
 
-        public void CancelInvoke()
-        {
-            PlayerLoop.timers.RemoveAll(t => t.owner == this);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            PlayerLoop.timers.RemoveAll(t => t.owner == this && t.method == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return PlayerLoop.timers.Any(t => t.owner == this && t.method == methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -608,11 +540,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
     {
     }
 }

@@ -274,9 +274,7 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static bool isEditor { get { return false; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string version { get; set; } = "1.0";
 
         public static string persistentDataPath
         {
@@ -287,16 +285,6 @@ namespace UnityEngine
                 {
                     path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "Game");
                 }
-                Directory.CreateDirectory(path);
-                return path;
-            }
-        }
-
-        public static string temporaryCachePath
-        {
-            get
-            {
-                string path = Path.Combine(persistentDataPath, "cache");
                 Directory.CreateDirectory(path);
                 return path;
             }

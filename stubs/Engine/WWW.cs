@@ -39,12 +39,10 @@ namespace UnityEngine
         {
             this.url = url;
             startFrame = Time.frameCount;
-            responseHeaders = new Dictionary<string, string>();
             task = Run(MapHost(url), postData, headers);
         }
 
         public string url { get; }
-        public Dictionary<string, string> responseHeaders { get; }
 
         /// <summary>True once the transfer ended, on a frame after the one that started it.</summary>
         public bool isDone { get { return task.IsCompleted && Time.frameCount > startFrame; } }
@@ -120,10 +118,6 @@ namespace UnityEngine
                 }
                 using (var response = await client.SendAsync(request))
                 {
-                    foreach (var h in response.Headers.Concat(response.Content.Headers))
-                    {
-                        responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-                    }
                     byte[] body = await response.Content.ReadAsByteArrayAsync();
                     if (disposed) return;
                     data = body;
