@@ -6,14 +6,6 @@ using UnityEngine;
 public class UIWidget : MonoBehaviour
 {
     public Color color = Color.white;
-    public int width = 100;
-    public int height = 100;
-
-    public float alpha
-    {
-        get { return color.a; }
-        set { color.a = value; }
-    }
 }
 
 public class UILabel : UIWidget
@@ -58,7 +50,6 @@ public class UIStretch : MonoBehaviour
 public class UIGrid : MonoBehaviour
 {
     public float cellWidth = 200f;
-    public float cellHeight = 200f;
 
     /// <summary>Places the active children in one row, a cell apart.</summary>
     public void Reposition()
@@ -79,10 +70,6 @@ public abstract class UITweener : MonoBehaviour
     {
         Linear,
         EaseIn,
-        EaseOut,
-        EaseInOut,
-        BounceIn,
-        BounceOut,
     }
 
     public Method method = Method.Linear;
@@ -93,8 +80,6 @@ public abstract class UITweener : MonoBehaviour
 
     float factor;
     bool forward = true;
-
-    public float tweenFactor { get { return factor; } }
 
     public void Reset()
     {
@@ -130,11 +115,6 @@ public abstract class UITweener : MonoBehaviour
         {
             value = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - t));
             if (steeperCurves) value *= value;
-        }
-        else if (method == Method.EaseOut)
-        {
-            value = Mathf.Sin(0.5f * Mathf.PI * t);
-            if (steeperCurves) value = 1f - (1f - value) * (1f - value);
         }
         OnUpdate(value);
     }
