@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// A server reply: {"ok":true,...} or {"error":true,"errorcode":N,"errorMessage":"..."}. A
@@ -37,14 +34,7 @@ public class ResponseBase
             errorMessage = t != null && t.www != null ? t.www.error : null;
             return false;
         }
-        try
-        {
-            json = ToPlain(JToken.ReadFrom(new JsonTextReader(new StringReader(t.www.text)) { DateParseHandling = DateParseHandling.None })) as Dictionary<string, object>;
-        }
-        catch (Exception)
-        {
-            json = null;
-        }
+        json = MiniJSON.Deserialize(t.www.text) as Dictionary<string, object>;
         if (json == null)
         {
             ok = false;
@@ -91,36 +81,5 @@ public class ResponseBase
     {
         long? value = ParseLongResult(key);
         return value.HasValue ? (int?)value.Value : null;
-    }
-
-    /// <summary>
-    /// Reply JSON as plain values, the way MiniJSON gives them: objects as Dictionary, arrays as
-    /// List, integers as long, other numbers as double.
-    /// </summary>
-    private static object ToPlain(JToken token)
-    {
-        switch (token.Type)
-        {
-            case JTokenType.Object:
-                Dictionary<string, object> fields = new Dictionary<string, object>();
-                foreach (JProperty property in ((JObject)token).Properties())
-                {
-                    fields[property.Name] = ToPlain(property.Value);
-                }
-                return fields;
-            case JTokenType.Array:
-                List<object> items = new List<object>();
-                foreach (JToken item in (JArray)token)
-                {
-                    items.Add(ToPlain(item));
-                }
-                return items;
-            case JTokenType.Integer:
-                return token.Value<long>();
-            case JTokenType.Float:
-                return token.Value<double>();
-            default:
-                return ((JValue)token).Value;
-        }
     }
 }
