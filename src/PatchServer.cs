@@ -183,9 +183,6 @@ public class PatchServer
             case PatchDownloadState.DownloadPatchFiles:
                 DownloadFiles(session);
                 break;
-            case PatchDownloadState.WriteManifest:
-                WriteManifest(session, null);
-                break;
             default:
                 if (session.serverHashData == null)
                     CheckHash(session);
@@ -308,16 +305,8 @@ public class PatchServer
         List<string> paths = new List<string>();
         foreach (PatchFileInfo file in session.patchFiles)
             paths.Add(CachePath(session.spaceName, file.path));
-        try
-        {
-            Directory.CreateDirectory(MeldaniaCache.GetFullCachePath(CachePath(session.spaceName, "")));
-            File.WriteAllText(MeldaniaCache.GetFullCachePath(CachePath(session.spaceName, "manifest.json")), JsonConvert.SerializeObject(paths));
-        }
-        catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
-        {
-            Fail(session, null, "Cannot write the manifest of " + session.spaceName + ": " + e.Message);
-            return;
-        }
+        Directory.CreateDirectory(MeldaniaCache.GetFullCachePath(CachePath(session.spaceName, "")));
+        File.WriteAllText(MeldaniaCache.GetFullCachePath(CachePath(session.spaceName, "manifest.json")), JsonConvert.SerializeObject(paths));
         session.relativeFilePaths = paths;
         session.patchVersion = session.respondPatchVersion;
         session.State = PatchDownloadState.Complete;
