@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Client-side switches and paths. The switches start open; account sync may close them.
+/// Client-side switches and paths. The switches start open.
 /// </summary>
 public static class ClientSettings
 {

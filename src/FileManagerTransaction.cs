@@ -26,7 +26,7 @@ public class FileManagerTransaction
     }
 
     /// <summary>
-    /// The transfer; null when there was no URL to fetch.
+    /// The transfer, or the read of the cached file when there was no URL to fetch.
     /// </summary>
     public WWW www_downloadFile
     {
