@@ -141,21 +141,22 @@ public class RewardsTests : EngineTest
     [Fact]
     public void CountdownTurnsVipOffAndANewerTimeReplacesTheOlder()
     {
-        var manager = new VIPManager();
-        var go = new GameObject("GlobalManager");
-        manager.Init(go);
+        VIPManager manager = VIPManagerInstance.Instance;
+        manager.Init(new GameObject("GlobalManager"));
         var badge = new GameObject("Badge").AddComponent<VipSprite>();
         badge.sprite = badge.gameObject.AddComponent<UISprite>();
         var events = new List<bool>();
-        manager.OnVIPEvent += (s, e) => events.Add(e.active);
+        EventHandler<VIPEventArgs> record = (s, e) => events.Add(e.active);
+        manager.OnVIPEvent += record;
 
         manager.UpdateExpireTime(2);
         Host.Frames(30);
         manager.UpdateExpireTime(5);
         Host.Frames(60);
-        Assert.True(manager.IsActive());
+        Assert.True(manager.IsActive() && badge.sprite.enabled);
         Host.Frames(100);
-        Assert.False(manager.IsActive());
+        manager.OnVIPEvent -= record;
+        Assert.False(manager.IsActive() || badge.sprite.enabled);
         Assert.Equal(new[] { true, true, false }, events);
     }
 

@@ -19,7 +19,6 @@ namespace Facebook.Unity
 
     public interface ILoginResult
     {
-        AccessToken AccessToken { get; }
         bool Cancelled { get; }
         string Error { get; }
         IDictionary<string, object> ResultDictionary { get; }
@@ -31,13 +30,11 @@ namespace Facebook.Unity
 
         public string TokenString { get; private set; }
         public string UserId { get; private set; }
-        public IEnumerable<string> Permissions { get; private set; }
 
-        internal AccessToken(string userId, IEnumerable<string> permissions)
+        internal AccessToken(string userId)
         {
             TokenString = Guid.NewGuid().ToString("N");
             UserId = userId;
-            Permissions = permissions;
         }
     }
 
@@ -78,8 +75,7 @@ namespace Facebook.Unity
             }
             else if (NextLogIn == LogInAnswer.Succeed)
             {
-                AccessToken.CurrentAccessToken = new AccessToken((string)TestUser["id"], permissions ?? new string[0]);
-                result.AccessToken = AccessToken.CurrentAccessToken;
+                AccessToken.CurrentAccessToken = new AccessToken((string)TestUser["id"]);
                 result.ResultDictionary = new Dictionary<string, object>(TestUser);
             }
             PlayerLoop.timers.Add(new PlayerLoop.Timer { due = Time.time, run = () => callback?.Invoke(result) });
@@ -107,7 +103,6 @@ namespace Facebook.Unity
 
         class LoginResult : ILoginResult
         {
-            public AccessToken AccessToken { get; set; }
             public bool Cancelled { get; set; }
             public string Error { get; set; }
             public IDictionary<string, object> ResultDictionary { get; set; }

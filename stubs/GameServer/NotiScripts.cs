@@ -9,7 +9,7 @@ namespace GameServer
     {
         static readonly Dictionary<string, Dictionary<string, object>> records = new Dictionary<string, Dictionary<string, object>>();
 
-        [Script("v1.3/core/noti.obj")]
+        [Script(ServerScripts.Core_NotiTable)]
         static Dictionary<string, object> Noti(Request request)
         {
             string oneSigId = request["onesigid"];
