@@ -56,10 +56,6 @@ public class LineGameVis : MonoBehaviour
 
     private void Update()
     {
-        if (countDown.gameObject.activeSelf)
-        {
-            countDown.text = timer.time < 0f ? Mathf.CeilToInt(-timer.time).ToString() : string.Empty;
-        }
         float view = ViewSeconds / speedMultiplier.Speed;
         foreach (KeyMeta key in SequenceData.keyMetas)
         {
