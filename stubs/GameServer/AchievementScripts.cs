@@ -16,8 +16,8 @@ namespace GameServer
         [Script(AchievementCompleteDialog.Script)]
         static Dictionary<string, object> Complete(Request request)
         {
-            JObject account;
-            if (request["aid"] == null || !TableScripts.Accounts.TryGetValue(request["aid"], out account))
+            JObject account = TableScripts.AccountOf(request);
+            if (account == null)
             {
                 return Reply.Error(404, "unknown account");
             }

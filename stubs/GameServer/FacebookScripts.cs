@@ -10,9 +10,9 @@ namespace GameServer
         [Script("v1.3/core/fblogin.obj")]
         static Dictionary<string, object> FacebookLogin(Request request)
         {
-            JObject account;
+            JObject account = TableScripts.AccountOf(request);
             string facebookId = request["fid"];
-            if (!TableScripts.Accounts.TryGetValue(request["aid"] ?? string.Empty, out account))
+            if (account == null)
             {
                 return Reply.Error(404, "unknown account");
             }
@@ -36,8 +36,8 @@ namespace GameServer
         [Script("v1.3/core/fblogout.obj")]
         static Dictionary<string, object> Logout(Request request)
         {
-            JObject account;
-            if (!TableScripts.Accounts.TryGetValue(request["aid"] ?? string.Empty, out account))
+            JObject account = TableScripts.AccountOf(request);
+            if (account == null)
             {
                 return Reply.Error(404, "unknown account");
             }

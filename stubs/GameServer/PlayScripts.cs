@@ -113,9 +113,9 @@ namespace GameServer
         static Dictionary<string, object> Find(Request request, out JObject account, out JObject product)
         {
             product = null;
-            if (request["aid"] == null || !TableScripts.Accounts.TryGetValue(request["aid"], out account))
+            account = TableScripts.AccountOf(request);
+            if (account == null)
             {
-                account = null;
                 return Reply.Error(301, "Unknown account");
             }
             foreach (JObject known in (JArray)TableScripts.GameTables["Products"])

@@ -19,7 +19,7 @@ namespace GameServer
         [Script(ServerScripts.Core_ScoreSubmit)]
         static Dictionary<string, object> Score(Request request)
         {
-            JObject account = Account(request);
+            JObject account = TableScripts.AccountOf(request);
             if (account == null)
             {
                 return Reply.Error(401, "unknown account");
@@ -85,7 +85,7 @@ namespace GameServer
         [Script(ServerScripts.Core_SerialSubmit)]
         static Dictionary<string, object> Serial(Request request)
         {
-            JObject account = Account(request);
+            JObject account = TableScripts.AccountOf(request);
             if (account == null)
             {
                 return Reply.Error(401, "unknown account");
@@ -127,7 +127,7 @@ namespace GameServer
         [Script(ServerScripts.Core_VIPExtend)]
         static Dictionary<string, object> VIPExtend(Request request)
         {
-            JObject account = Account(request);
+            JObject account = TableScripts.AccountOf(request);
             if (account == null)
             {
                 return Reply.Error(401, "unknown account");
@@ -158,7 +158,7 @@ namespace GameServer
         [Script(ServerScripts.Core_VIPForceExpire)]
         static Dictionary<string, object> VIPForceExpire(Request request)
         {
-            JObject account = Account(request);
+            JObject account = TableScripts.AccountOf(request);
             if (account == null)
             {
                 return Reply.Error(401, "unknown account");
@@ -182,7 +182,7 @@ namespace GameServer
         /// <summary>Credits the IAP product of a confirmed receipt once: points, or VIP days.</summary>
         static Dictionary<string, object> RedeemReceipt(Request request, string type)
         {
-            JObject account = Account(request);
+            JObject account = TableScripts.AccountOf(request);
             if (account == null)
             {
                 return Reply.Error(401, "unknown account");
@@ -215,13 +215,6 @@ namespace GameServer
                 reply["newThapPoint"] = account["thapPoint"];
             }
             return reply;
-        }
-
-        /// <summary>The account of the request's aid; null for an unknown one.</summary>
-        static JObject Account(Request request)
-        {
-            JObject account;
-            return TableScripts.Accounts.TryGetValue(request["aid"] ?? "", out account) ? account : null;
         }
 
         /// <summary>The account's item of that table with that key, made when missing.</summary>

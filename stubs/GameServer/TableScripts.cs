@@ -17,6 +17,13 @@ namespace GameServer
         /// <summary>Accounts by account id.</summary>
         public static readonly Dictionary<string, JObject> Accounts = new Dictionary<string, JObject>();
 
+        /// <summary>The account of the request's aid; null for an unknown one.</summary>
+        public static JObject AccountOf(Request request)
+        {
+            JObject account;
+            return Accounts.TryGetValue(request["aid"] ?? "", out account) ? account : null;
+        }
+
         [Script("v1.3/core/account.obj")]
         static Dictionary<string, object> Account(Request request)
         {
