@@ -41,7 +41,8 @@ public static class AccountSync
     }
 
     /// <summary>
-    /// Fetches this device's account (the server makes one the first time), sets AccountPortal,
+    /// Fetches this device's account (the server makes one the first time), sets AccountPortal, the
+    /// free song of the day and the VIP time left,
     /// scans the account's tables (every server table when includeGameTables is set), then calls
     /// back; a failed fetch or scan gives a response that is not ok.
     /// </summary>
@@ -65,6 +66,9 @@ public static class AccountSync
                 AccountPortal.CurrentAccountThapCoin = response.thapCoin;
                 AccountPortal.CurrentAccountTmTicket = response.tmTicket;
                 AccountPortal.CurrentAccountPasses = response.passes;
+                Promotions.FSDId = response.fsdId;
+                Promotions.FSDLimit = response.fsdLimit;
+                VIPManagerInstance.Instance.UpdateExpireTime(response.vipTimeRemain);
                 ScanTables(response, includeGameTables, callback);
             }
             else
@@ -203,6 +207,9 @@ public class AccountSyncResponse : ResponseBase
     public int thapCoin;
     public int tmTicket;
     public List<string> passes = new List<string>();
+    public string fsdId;
+    public int fsdLimit;
+    public long vipTimeRemain;
 
     protected override void CustomParse()
     {
@@ -213,6 +220,9 @@ public class AccountSyncResponse : ResponseBase
         thapPoint = ParseIntResult("thapPoint") ?? 0;
         thapCoin = ParseIntResult("thapCoin") ?? 0;
         tmTicket = ParseIntResult("tmTicket") ?? 0;
+        fsdId = ParseStringResult("fsdId");
+        fsdLimit = ParseIntResult("fsdLimit") ?? 0;
+        vipTimeRemain = ParseLongResult("vipTimeRemain") ?? 0;
         passes.Clear();
         if (json.ContainsKey("passes"))
         {

@@ -2,7 +2,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The song about to be played: what the pre-game screens chose (song, lanes, difficulty, mode,
-/// speed, timing) and how the play is paid. Load records the play and opens the gameplay scene.
+/// speed, timing) and how the play is paid. Load requests the play from the server, which charges
+/// and records it, and opens the gameplay scene once it is accepted.
 /// </summary>
 public static class TheGame
 {
@@ -26,6 +27,10 @@ public static class TheGame
     /// </summary>
     public static string PlayType;
     public static PreGameItemMeta[] Items;
+    /// <summary>
+    /// The server's id of the play, which the score submit sends back; null until it is accepted.
+    /// </summary>
+    public static string PlayRequestId;
 
     public static bool IsBrivotraMode
     {
@@ -62,6 +67,7 @@ public static class TheGame
         IsPaid = isPaid;
         Currency = currency;
         Items = items;
+        PlayRequestId = null;
         switch (currency)
         {
             case "trial":
@@ -80,6 +86,17 @@ public static class TheGame
                 PlayType = isPaid ? "Purchased" : "Free";
                 break;
         }
-        SceneManager.LoadScene(GamePlayScene);
+        PlayRequest.Request(IsBrivotraMode, levelId, currency, (response) =>
+        {
+            if (response.ok)
+            {
+                PlayRequestId = response.playRequestId;
+                SceneManager.LoadScene(GamePlayScene);
+            }
+            else
+            {
+                MsgBox.OK("[" + response.errorcode + "] " + Locale.Strings.play, response.errorMessage, null, false, null, null, false);
+            }
+        });
     }
 }

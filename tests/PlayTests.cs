@@ -60,7 +60,7 @@ public class PlayTests : EngineTest
     {
         UIMsgBox box = Box();
         box.GetComponentsInChildren<MsgBoxItem>(true).First(i => i.label.text == label).SendMessage("Call");
-        Assert.True(Host.RunUntil(() => box == null));
+        Assert.True(Host.RunUntil(() => box == null && !PlayRequest.IsTransactioning));
     }
 
     static T Reply<T>(Action<Action<T>> send) where T : class
@@ -133,8 +133,9 @@ public class PlayTests : EngineTest
     }
 
     [Fact]
-    public void DoClientPlayOffersThePredictedModesOptionsAndLoadsTheChoice()
+    public void DoClientPlayOffersThePredictedModesOptionsAndPlaysTheChoice()
     {
+        TheGame.IsBrivotraMode = true;
         DoClientPlay(true, "song_tc", null, null, null, true, true, null);
         Assert.Equal("Play (Normal)", Box().title.text);
         Assert.Equal("[FFFFFF]Play \"Coin Drive\"?\n[FFE87C]" + Locale.Strings.freeLimitReached, Box().message.text);
@@ -142,11 +143,22 @@ public class PlayTests : EngineTest
         Choose("[46C7C7]1 Ticket");
         Assert.Equal("song_tc Ticket True", TheGame.LevelId + " " + TheGame.PlayType + " " + TheGame.IsPaid);
         Assert.Equal(TheGame.GamePlayScene, SceneManager.GetActiveScene().name);
+        Assert.True(CurrentAccountTmTicket == 2 && TheGame.PlayRequestId != null);
+        TheGame.IsBrivotraMode = false;
 
         DoClientPlay(false, "song_tp", null, null, null, false, true, null);
         Assert.EndsWith("\n[AAFC57]Free plays left today: [FFFFFF]2[AAFC57]", Box().message.text);
         Choose("Free Play");
         Assert.Equal("Free", TheGame.PlayType);
+        // The free song of the day from the sync plays past the song's own daily limit, up to its own.
+        for (int play = 0; play < 3; play++)
+        {
+            DoClientPlay(false, "song_daily", null, null, null, false, true, null);
+            Choose("Free Play");
+        }
+        Assert.True(AccountPlaysTable.Instance.GetPlayCount("song_daily", "FreePlay") == 2 && TheGame.Currency == "free");
+        Assert.True(Box().message.text == "No free play left today" && TheGame.PlayRequestId == null);
+        Choose(Locale.Strings.ok);
 
         DoClientPlay(true, "song_leaving", null, null, null, false, true, null);
         Assert.StartsWith(Locale.Strings.expireWarning1.Split("XXXXX")[0] + "\"", Box().message.text);
@@ -181,11 +193,10 @@ public class PlayTests : EngineTest
         Assert.Null(TheGame.Currency);
         CurrentAccountLevel = 1;
 
-        FSDId = "song_week";
         var starts = new (Action, string)[]
         {
             (() => StartGame_TrialPlay("song_sale"), "trial False Trial"),
-            (() => StartGame_FreePlay("song_week", null), "fsd False Free"),
+            (() => StartGame_FreePlay("song_daily", null), "fsd False Free"),
             (() => StartGame_PurchasedPlay("song_tp", null), "free True Purchased"),
             (() => StartGame_PassPlay("song_tp", null), "free False Free"),
             (() => StartGame_TP(false, "song_tp", null, null), "tp True TP"),
@@ -195,6 +206,7 @@ public class PlayTests : EngineTest
         foreach (var (start, expected) in starts)
         {
             start();
+            Host.RunUntil(() => !PlayRequest.IsTransactioning);
             Assert.Equal(expected, TheGame.Currency + " " + TheGame.IsPaid + " " + TheGame.PlayType);
         }
     }
@@ -257,10 +269,11 @@ public class PlayTests : EngineTest
         Assert.False(IsFSW("song_lastweek") || IsWLS("song_lastweek"));
         Assert.True(IsFSW("song_lastweek", true) && IsWLS("song_lastweek", true));
 
-        FSDId = "song_week";
-        Assert.True(IsFSD("song_week") && !IsFSD("song_tp"));
-        Assert.True(Play(false, "song_week", "fsd").ok && ReachedFSDLimit);
-        Assert.False(IsFSD("song_week") || IsFSW("song_week"));
-        Assert.True(IsFSD("song_week", true));
+        Assert.True(IsFSD("song_daily") && !IsFSD("song_tp") && Play(false, "song_week", "free").ok);
+        Assert.True(Play(false, "song_daily", "fsd").ok && Play(false, "song_daily", "fsd").ok && ReachedFSDLimit);
+        Assert.False(IsFSD("song_daily") || IsFSW("song_week"));
+        Assert.True(IsFSD("song_daily", true));
+        // The server takes "fsd" only for its free song of the day, within the limit.
+        Assert.False(Play(false, "song_daily", "fsd").ok || Play(false, "song_tp", "fsd").ok);
     }
 }

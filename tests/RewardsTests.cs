@@ -20,10 +20,17 @@ public class RewardsTests : EngineTest
     public void ScoreSubmitUpdatesScoresExpCoinsAndPlaylistsOneAtATime()
     {
         BootToSyncedAccount();
+        var ids = new List<string>();
+        foreach (string song in new[] { "song_free", "song_free", "song_tp" })
+        {
+            TheGame.Load(song, false, "free", null);
+            Assert.True(Host.RunUntil(() => TheGame.PlayRequestId != null));
+            ids.Add(TheGame.PlayRequestId);
+        }
         int exp = AccountPortal.CurrentAccountExp, coins = AccountPortal.CurrentAccountThapCoin;
         var replies = new List<ScoreSubmitResponse>();
-        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_free", "p1", Lane._4Key, Difficulty.Normal, 9000, 120, 120, 100f, false, replies.Add);
-        Assert.Null(ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_free", "p2", Lane._4Key, Difficulty.Normal, 1, 1, 1, 1f, false, replies.Add));
+        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_free", ids[0], Lane._4Key, Difficulty.Normal, 9000, 120, 120, 100f, false, replies.Add);
+        Assert.Null(ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_free", ids[1], Lane._4Key, Difficulty.Normal, 1, 1, 1, 1f, false, replies.Add));
         Assert.True(replies[0].error);
         Assert.True(Host.RunUntil(() => replies.Count == 2));
         Assert.Equal(1, AccountScoresTable.Instance.GetAllPerfectOrBrivotraCount(false, "song_free", Lane._4Key, Difficulty.Normal));
@@ -32,13 +39,19 @@ public class RewardsTests : EngineTest
         Assert.True(AccountPlaylistTable.Instance.HasPlaylist("pl_starter"));
 
         // A failed play counts nothing; a cleared second song opens the playlist's third slot.
-        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_free", "p3", Lane._4Key, Difficulty.Normal, 10, 1, 0, 5f, true, replies.Add);
+        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_free", ids[1], Lane._4Key, Difficulty.Normal, 10, 1, 0, 5f, true, replies.Add);
         Assert.True(Host.RunUntil(() => replies.Count == 3));
-        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_tp", "p4", Lane._4Key, Difficulty.Hard, 10, 1, 0, 5f, false, replies.Add);
+        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_tp", ids[2], Lane._4Key, Difficulty.Hard, 10, 1, 0, 5f, false, replies.Add);
         Assert.True(Host.RunUntil(() => replies.Count == 4));
         Assert.Equal(1, AccountScoresTable.Instance.GetClearCount(false, "song_free", Lane._4Key, Difficulty.Normal));
         Assert.Equal(3, replies[3].playlistMaxSlot["pl_starter"]);
         Assert.Equal("song_tc", replies[3].playlistNextLevel["pl_starter"]);
+
+        // A play request id counts once, and only for the song it was issued for.
+        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_free", ids[0], Lane._4Key, Difficulty.Normal, 10, 1, 0, 5f, false, replies.Add);
+        Assert.True(Host.RunUntil(() => replies.Count == 5));
+        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_tp", "trial", Lane._4Key, Difficulty.Normal, 10, 1, 0, 5f, false, replies.Add);
+        Assert.True(Host.RunUntil(() => replies.Count == 6) && replies[4].error && replies[5].error);
     }
 
     [Fact]
@@ -122,20 +135,29 @@ public class RewardsTests : EngineTest
     }
 
     [Fact]
-    public void VipExtendChargesAndForceExpireEnds()
+    public void VipExtendChargesSurvivesARestartAndForceExpireEnds()
     {
         BootToSyncedAccount();
         int points = AccountPortal.CurrentAccountThapPoint;
         VIPManagerInstance.Instance.Extend(AccountPortal.CurrentAccountID, "vip_7d");
         Assert.True(Host.RunUntil(() => VIPManagerInstance.Instance.IsActive()));
         Assert.Equal(7 * 86400, VIPManagerInstance.Instance.extensionTime);
+
+        // Started again on the same saved data: the sync brings the VIP time back to the badges.
+        VIPManagerInstance.Instance.UpdateExpireTime(0);
+        PlayerLoop.Reset();
+        var badge = new GameObject("Badge").AddComponent<VipSprite>();
+        badge.sprite = badge.gameObject.AddComponent<UISprite>();
+        BootToSyncedAccount();
+        Assert.True(badge.sprite.enabled);
+        Assert.InRange(VIPManagerInstance.Instance.TimeRemain(), 7 * 86400 - 60, 7 * 86400);
         ResponseBase expired = null;
         VIPManagerInstance.Instance.ForceExpire(AccountPortal.CurrentAccountID, (r) => expired = r);
         Assert.True(Host.RunUntil(() => expired != null));
         Assert.False(VIPManagerInstance.Instance.IsActive());
         AccountSync.Sync((s) => { }, false);
         Assert.True(Host.RunUntil(() => !AccountSync.IsTransactioning));
-        Assert.Equal(points - 300, AccountPortal.CurrentAccountThapPoint);
+        Assert.True(AccountPortal.CurrentAccountThapPoint == points - 300 && !VIPManagerInstance.Instance.IsActive());
     }
 
     [Fact]

@@ -30,8 +30,8 @@ public abstract class EngineTest : IDisposable
 
     public virtual void Dispose()
     {
-        // A sync or scan still in flight ends before the world does, so no busy flag outlives the test.
-        Host.RunUntil(() => !AccountSync.IsTransactioning && !TableBase.IsAnyTableTransactioning);
+        // A sync, scan or play still in flight ends before the world does, so no busy flag outlives the test.
+        Host.RunUntil(() => !AccountSync.IsTransactioning && !TableBase.IsAnyTableTransactioning && !PlayRequest.IsTransactioning);
         PlayerLoop.Reset();
     }
 }

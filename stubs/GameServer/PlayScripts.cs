@@ -2,6 +2,7 @@
 // of data/tables.json (TableScripts.GameTables); balances, inventory and today's plays from the
 // account TableScripts keeps in memory. A play is answered with a new play request id and its
 // playCode = EncodeHelper.SimpleHash(id); an unknown product or a short balance is an error reply.
+// Currency "fsd" is taken only for the free song of the day (TableScripts.FSD), within its limit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -53,7 +54,7 @@ namespace GameServer
             {
                 kind = "PassPlay";
             }
-            else if (currency == "fsd" || (string)product["FreeForever"] == "Yes" || Int(plays, "FreePlay") < Int(product, "FreeDailyLimit"))
+            else if (currency == "fsd" ? request["pid"] == (string)TableScripts.FSD["fsdId"] && Int(plays, "FreePlay") < Int(TableScripts.FSD, "fsdLimit") : (string)product["FreeForever"] == "Yes" || Int(plays, "FreePlay") < Int(product, "FreeDailyLimit"))
             {
                 kind = "FreePlay";
             }
@@ -64,6 +65,7 @@ namespace GameServer
             plays[kind] = Int(plays, kind) + 1;
 
             string playRequestId = Guid.NewGuid().ToString("N");
+            account["playRequests"][playRequestId] = request["pid"];
             Dictionary<string, object> reply = Reply.Ok();
             reply["productId"] = request["pid"];
             reply["playRequestId"] = playRequestId;

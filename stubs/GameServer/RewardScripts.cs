@@ -1,7 +1,7 @@
-// Stand-in of the game's server: score submit, serial codes, VIP extend and expire, and the
-// store-receipt redeem. Rules and rewards come from data/rewards.json; the accounts are
-// TableScripts'. The app store's receipt check is not here: a receipt counts as unpaid unless a
-// test's own call sets AcceptReceipts.
+// Stand-in of the game's server: score submit (once for each play request id the play script
+// issued), serial codes, VIP extend and expire, and the store-receipt redeem. Rules and rewards
+// come from data/rewards.json; the accounts are TableScripts'. The app store's receipt check is not
+// here: a receipt counts as unpaid unless a test's own call sets AcceptReceipts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,6 +30,12 @@ namespace GameServer
             {
                 return Reply.Error(402, "unknown product " + productId);
             }
+            JObject issued = (JObject)account["playRequests"];
+            if ((string)issued[request["prid"] ?? ""] != productId)
+            {
+                return Reply.Error(403, "unknown play request");
+            }
+            issued.Remove(request["prid"]);
             string scoreId = productId + "_" + (request["istm"] == "1" ? "Brivotra" : "Standard") + "_" + request["m"] + "_" + request["d"];
             JObject record = Item(account, "AccountScores", "ScoreId", scoreId);
             Dictionary<string, object> reply = Reply.Ok();

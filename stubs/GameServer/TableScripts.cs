@@ -1,6 +1,6 @@
-// Stand-in of the game's server: the account fetch and the table scans. The game's tables and
-// the start of every new account come from data/tables.json; accounts live in memory, one per
-// device id. Account tables are kept in each account's "tables" with AccountId on each item.
+// Stand-in of the game's server: the account fetch (with the free song of the day and the VIP time
+// left) and the table scans. The game's tables and the start of every new account come from
+// data/tables.json; accounts live in memory, one per device id. Account tables are kept in each account's "tables" with AccountId on each item.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
@@ -13,6 +13,9 @@ namespace GameServer
 
         /// <summary>Tables the game shares by all accounts (Products, IAP, Achievements, Ads...).</summary>
         public static readonly JObject GameTables = (JObject)data["tables"];
+
+        /// <summary>The free song of the day and its daily limit of plays.</summary>
+        public static readonly JObject FSD = (JObject)data["fsd"];
 
         /// <summary>Accounts by account id.</summary>
         public static readonly Dictionary<string, JObject> Accounts = new Dictionary<string, JObject>();
@@ -59,6 +62,9 @@ namespace GameServer
             {
                 reply[field] = account[field];
             }
+            reply["fsdId"] = FSD["fsdId"];
+            reply["fsdLimit"] = FSD["fsdLimit"];
+            reply["vipTimeRemain"] = Math.Max(0, ((long?)account["vipExpiry"] ?? 0) - DateTimeOffset.UtcNow.ToUnixTimeSeconds());
             return reply;
         }
 
