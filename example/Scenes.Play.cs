@@ -15,6 +15,7 @@ public static partial class Scenes
         var pregame = Child(root, "PreGameDialog").AddComponent<PreGameDialog>();
         pregame.window = Child(pregame.gameObject, "Window");
         pregame.title = Child(pregame.window, "Title").AddComponent<UILabel>();
+        pregame.trophyWindow = TrophyWindow(pregame.window);
         var widget = Child(root, "CurrencyWidget").AddComponent<CurrencyWidget>();
         widget.thapPoint = Child(widget.gameObject, "TP").AddComponent<UILabel>();
         widget.thapCoin = Child(widget.gameObject, "TC").AddComponent<UILabel>();

@@ -123,10 +123,10 @@ public static partial class Scenes
         return set;
     }
 
-    /// <summary>The trophy window: three trophies with counts, the reward row and the claim controls.</summary>
-    public static TrophyWindow TrophyWindow()
+    /// <summary>The trophy window under its parent: three trophies with counts, the reward row and the claim controls.</summary>
+    public static TrophyWindow TrophyWindow(GameObject parent)
     {
-        var go = new GameObject("TrophyWindow");
+        var go = Child(parent, "TrophyWindow");
         go.SetActive(false);
         var window = go.AddComponent<TrophyWindow>();
         window.clearWidget = Trophy(go, "Clear", out window.clearCount);

@@ -5,12 +5,13 @@ using UnityEngine;
 /// The pre-game window of a scene (one per scene, hidden until shown) for one product and mode;
 /// closing it calls the close action given to Show.
 /// </summary>
-public partial class PreGameDialog : MonoBehaviour
+public class PreGameDialog : MonoBehaviour
 {
     public static PreGameDialog Instance;
 
     public GameObject window;
     public UILabel title;
+    public TrophyWindow trophyWindow;
 
     public string productId;
     public bool isBrivotraMode;
@@ -37,6 +38,8 @@ public partial class PreGameDialog : MonoBehaviour
         Instance.isBrivotraMode = isBrivotraMode;
         Instance.onClose = onClose;
         Instance.title.text = ProductsTable.Instance.GetDisplayName(productId) + " (" + (isBrivotraMode ? GamePlayMode.Brivotra : GamePlayMode.Standard) + ")";
+        Instance.trophyWindow.pregameDialogToRestart = Instance;
+        Instance.trophyWindow.Set(isBrivotraMode, productId, TheGame.Mode, TheGame.Difficulty);
         Instance.window.SetActive(true);
     }
 
@@ -47,5 +50,23 @@ public partial class PreGameDialog : MonoBehaviour
         {
             onClose();
         }
+    }
+
+    /// <summary>
+    /// Shows the dialog again for the same product in the chosen mode.
+    /// </summary>
+    public void ChangeMode(GamePlayMode mode)
+    {
+        TheGame.GamePlayMode = mode;
+        isBrivotraMode = mode == GamePlayMode.Brivotra;
+        Restart();
+    }
+
+    /// <summary>
+    /// Builds the dialog again from its product and mode, keeping its close action.
+    /// </summary>
+    public void Restart()
+    {
+        Show(productId, isBrivotraMode, onClose);
     }
 }

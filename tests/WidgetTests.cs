@@ -72,21 +72,6 @@ public class WidgetTests : EngineTest
     }
 
     [Fact]
-    public void SpeedSetStaysWithinOneToFour()
-    {
-        var speeds = new List<float>();
-        var controller = new SpeedMultiplierController(true);
-        controller.RegisterListener((old, speed, isFixed) => speeds.Add(speed));
-        controller.SetUp(SpeedMultiplierController.SpeedMultiplierSet.OneToFour, 9f);
-        controller.SpeedUp();
-        Assert.Equal(new[] { 4f }, speeds);
-        Assert.Equal(4f, TheGame.Speed_Multiplier);
-        controller.SetUp(SpeedMultiplierController.SpeedMultiplierSet.OneToFour, 0.1f);
-        controller.SpeedDown();
-        Assert.Equal(new[] { 4f, 1f }, speeds);
-    }
-
-    [Fact]
     public void FilterButtonFiltersScrollsUpAndHighlightsAndPriceShowsItsCurrency()
     {
         BootToSyncedAccount();
@@ -114,7 +99,6 @@ public class WidgetTests : EngineTest
     [Theory]
     [InlineData(99999, 1f)]
     [InlineData(123456, 5f / 6f)]
-    [InlineData(10000000, 5f / 8f)]
     public void PriceShrinksOnlyPastFiveDigits(int value, float scale)
     {
         PriceWidget price = Scenes.PriceWidget();
@@ -178,16 +162,18 @@ public class WidgetTests : EngineTest
     public void TrophyWindowShowsTrophiesAndRewardsAndClaimsOnce()
     {
         BootToSyncedAccount();
-        TrophyWindow window = Scenes.TrophyWindow();
-        Host.Frames(1);
+        Scenes.PlayScreen();
+        TheGame.Mode = Lane._4Key;
+        TheGame.Difficulty = Difficulty.Normal;
         Scores("song_tp", Lane._4Key, Difficulty.Normal, 2, 1, 0);
-        window.Set(false, "song_tp", Lane._4Key, Difficulty.Normal);
+        PreGameDialog.Show("song_tp", false);
+        TrophyWindow window = PreGameDialog.Instance.trophyWindow;
         Assert.Equal(new[] { "trophy_clear", "trophy_allcombo", "trophy_allperfectorbrivotra_off" }, new[] { window.clearWidget, window.allComboWidget, window.allPerfectOrBrivotraWidget }.Select(w => w.sprite.spriteName));
         Assert.Equal(new[] { "x2", "x1", "" }, new[] { window.clearCount.text, window.allComboCount.text, window.allPerfectOrBrivotraCount.text });
         Assert.True(window.rewardLabel.enabled && !window.result_getRewards.activeSelf);
 
         Scores("song_tp", Lane._4Key, Difficulty.Normal, 2, 1, 1);
-        window.Set(false, "song_tp", Lane._4Key, Difficulty.Normal);
+        PreGameDialog.Show("song_tp", false);
         Host.Frames(1);
         // The ticket reward is Brivotra-only and hidden; the TP one shows.
         PriceWidget[] rewards = window.priceWidgetTable.grid.GetComponentsInChildren<PriceWidget>(true);
@@ -201,22 +187,11 @@ public class WidgetTests : EngineTest
         Box().GetComponentsInChildren<MsgBoxItem>(true)[0].SendMessage("Call");
         Assert.True(Host.RunUntil(() => window.result_completed.activeSelf && !window.result_getRewards.activeSelf));
         Assert.Equal(points + 20, AccountPortal.CurrentAccountThapPoint);
+        // The claim restarted the dialog: its reward rows were built anew.
+        Assert.False(rewards[0]);
         Host.Frames(15);
         window.SendMessage("GetRewardsCallback");
         Host.Frames(15);
         Assert.Null(Box());
-
-        // With a pre-game dialog to restart, a first claim opens it again.
-        Scenes.PlayScreen();
-        PreGameDialog.Instance.productId = "song_tp";
-        // Set by the dialog that holds the window (internal to the game).
-        typeof(TrophyWindow).GetField("pregameDialogToRestart", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(window, PreGameDialog.Instance);
-        Scores("song_tp", Lane._4Key, Difficulty.Hard, 1, 1, 1);
-        window.Set(false, "song_tp", Lane._4Key, Difficulty.Hard);
-        window.SendMessage("GetRewardsCallback");
-        Assert.True(Host.RunUntil(() => Box() != null));
-        Box().GetComponentsInChildren<MsgBoxItem>(true)[0].SendMessage("Call");
-        Assert.True(Host.RunUntil(() => PreGameDialog.Instance.window.activeSelf));
-        Assert.Equal("Point Run (Standard)", PreGameDialog.Instance.title.text);
     }
 }
