@@ -137,31 +137,38 @@ public class AdTests : EngineTest
     }
 
     [Fact]
-    public void AdDisplayShowsTheAdSceneAndEndsByItself()
+    public void AdDisplayShowsTheBundlesSceneWithItsArtTillTheShowEnds()
     {
         Boot();
-        Scenes.AdScene();
         var ad = ReadySplash();
         int success = 0, fail = 0, done = 0;
         AdDisplay.Show(ad, () => success++, () => fail++, () => done++, 3f);
         Assert.True(Host.RunUntil(() => success == 1, Network));
         float shown = Time.time;
         Host.Frames(2);
-        Assert.Contains("Texture cokead (x:128, y:72, width:1024, height:576)", GUI.drawnLines);
+        // The tablet's Pepsi bundle: its scene is a PepsiAd drawing the bundle's art.
+        Assert.Equal("pepsiad", UnityEngine.Object.FindObjectOfType<PepsiAd>().texture.name);
+        Assert.Equal(new[] { "Texture pepsiad (x:128, y:72, width:1024, height:576)" }, GUI.drawnLines);
         Assert.True(Host.RunUntil(() => done == 1, 5f));
         Assert.InRange(Time.time - shown, 2.9f, 3.1f);
         Wait(1f);
         Assert.Equal(1, done);
+        Assert.Empty(GUI.drawnLines);
 
         AdDisplay.Show(null, () => success++, () => fail++, () => done++, 1f);
         AdDisplay.Show(new AdSource("a", "", "1", AdLocation.Splash, DeviceType.Tablet, "x.png", "1", "", 1), () => success++, () => fail++, () => done++, 1f);
         Assert.Equal(2, fail);
-        // ClearCache ends the show without calling done.
-        AdDisplay.Show(ad, () => success++, () => fail++, () => done++, 1f);
+        // A phone's Coke bundle: a CokeAd drawing the Coke art. ClearCache ends the show without calling done.
+        Screen.dpi = 400f;
+        AdDisplay.Show(ReadySplash(), () => success++, () => fail++, () => done++, 1f);
         Assert.True(Host.RunUntil(() => success == 2, Network));
+        Host.Frames(1);
+        Assert.Equal("cokead", UnityEngine.Object.FindObjectOfType<CokeAd>().texture.name);
+        Assert.Equal(new[] { "Texture cokead (x:128, y:72, width:1024, height:576)" }, GUI.drawnLines);
         AdDisplay.ClearCache();
         Wait(2f);
         Assert.Equal(1, done);
+        Assert.Empty(GUI.drawnLines);
     }
 
     [Fact]

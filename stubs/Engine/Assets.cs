@@ -1,6 +1,7 @@
 // Stand-in of the Unity engine (not Unity): assets, Resources, PlayerPrefs and asset bundles.
 // Resources are the files under `Resources/` next to the assemblies; PlayerPrefs is a JSON file in
-// persistentDataPath; an asset bundle is a zip whose entries become assets.
+// persistentDataPath; an asset bundle is a zip whose entries become assets, but for a scene entry
+// "<scene>.unity" reading "Script.field = asset", built when that scene loads.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -175,11 +176,14 @@ namespace UnityEngine
 
     public sealed class AssetBundle : Object
     {
+        static readonly List<AssetBundle> loaded = new List<AssetBundle>();
         readonly List<Object> assets;
+        readonly Dictionary<string, string> scenes;
 
-        AssetBundle(List<Object> assets)
+        AssetBundle(List<Object> assets, Dictionary<string, string> scenes)
         {
             this.assets = assets;
+            this.scenes = scenes;
         }
 
         /// <summary>Null when the bytes are no zip.</summary>
@@ -190,13 +194,17 @@ namespace UnityEngine
                 using (var zip = new ZipArchive(new MemoryStream(data), ZipArchiveMode.Read))
                 {
                     var assets = new List<Object>();
+                    var scenes = new Dictionary<string, string>();
                     foreach (var entry in zip.Entries.Where(e => e.Length > 0 || !e.FullName.EndsWith("/")))
                     {
                         var buffer = new MemoryStream();
                         using (var s = entry.Open()) s.CopyTo(buffer);
-                        assets.Add(Resources.FromBytes(entry.Name, buffer.ToArray()));
+                        if (Path.GetExtension(entry.Name) == ".unity") scenes[Path.GetFileNameWithoutExtension(entry.Name)] = Encoding.UTF8.GetString(buffer.ToArray());
+                        else assets.Add(Resources.FromBytes(entry.Name, buffer.ToArray()));
                     }
-                    return new AssetBundle(assets);
+                    var bundle = new AssetBundle(assets, scenes);
+                    loaded.Add(bundle);
+                    return bundle;
                 }
             }
             catch (InvalidDataException)
@@ -227,6 +235,21 @@ namespace UnityEngine
                 foreach (var a in assets) a.destroyed = true;
             }
             destroyed = true;
+            loaded.Remove(this);
+        }
+
+        /// <summary>Builds the scene of that name that a loaded bundle holds: one object of that name with
+        /// the script, its field set to the bundle's asset. Nothing when no loaded bundle holds it.</summary>
+        internal static void BuildScene(string name)
+        {
+            var bundle = loaded.LastOrDefault(b => b.scenes.ContainsKey(name));
+            if (bundle == null) return;
+            string[] parts = bundle.scenes[name].Split('.', '=').Select(p => p.Trim()).ToArray();
+            var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(parts[0])).First(t => t != null);
+            var go = new GameObject(name);
+            go.SetActive(false);
+            type.GetField(parts[1]).SetValue(go.AddComponent(type), bundle.assets.First(a => a.name == parts[2]));
+            go.SetActive(true);
         }
     }
 

@@ -48,9 +48,10 @@ namespace UnityEngine
             return pressed.Remove(label);
         }
 
+        /// <summary>A missing texture (null, or destroyed as by AssetBundle.Unload(true)) draws nothing.</summary>
         public static void DrawTexture(Rect position, Texture image)
         {
-            Write("Texture " + (image == null ? "none" : image.name) + " " + position);
+            if (image != null) Write("Texture " + image.name + " " + position);
         }
     }
 

@@ -200,6 +200,7 @@ namespace UnityEngine
             }
             Debug.Log("Scene loaded: " + name + (additive ? " (additive)" : ""));
             if (sceneBuilders.TryGetValue(name, out Action build)) build();
+            else AssetBundle.BuildScene(name);
         }
 
         internal static bool Call(object target, string name, params object[] args)
