@@ -16,10 +16,6 @@ namespace UnityEngine
     {
         readonly byte[] data;
 
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text))
-        {
-        }
-
         internal TextAsset(byte[] data)
         {
             this.data = data;
@@ -122,11 +118,6 @@ namespace UnityEngine
             get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
         }
 
-        public static Object Load(string path)
-        {
-            return Load<Object>(path);
-        }
-
         public static T Load<T>(string path) where T : Object
         {
             string dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? "");
@@ -216,16 +207,6 @@ namespace UnityEngine
         public Object[] LoadAll()
         {
             return assets.Where(a => !a.destroyed).ToArray();
-        }
-
-        public T[] LoadAll<T>() where T : Object
-        {
-            return LoadAll().OfType<T>().ToArray();
-        }
-
-        public Object Load(string name)
-        {
-            return LoadAll().FirstOrDefault(a => a.name == name);
         }
 
         public void Unload(bool unloadAllLoadedObjects)

@@ -48,7 +48,6 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random random = new System.Random();
         static int seedValue;
 
         public static int seed
@@ -57,7 +56,6 @@ namespace UnityEngine
             set
             {
                 seedValue = value;
-                random = new System.Random(value);
             }
         }
     }

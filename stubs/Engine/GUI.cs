@@ -6,12 +6,6 @@ namespace UnityEngine
 {
     public sealed class GUILayoutOption
     {
-        internal readonly string text;
-
-        internal GUILayoutOption(string text)
-        {
-            this.text = text;
-        }
     }
 
     public static class GUI
@@ -82,7 +76,7 @@ namespace UnityEngine
 
         public static GUILayoutOption Width(float width)
         {
-            return new GUILayoutOption("width " + width);
+            return new GUILayoutOption();
         }
     }
 }

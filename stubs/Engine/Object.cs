@@ -441,11 +441,6 @@ namespace UnityEngine
             foreach (var co in PlayerLoop.coroutines.Where(c => c.owner == this && c.Holds(routine)).ToArray()) co.done = true;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.done = true;
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var co in PlayerLoop.coroutines.Where(c => c.owner == this).ToArray()) co.done = true;
@@ -453,7 +448,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            PlayerLoop.timers.Add(new PlayerLoop.Timer { due = Time.time + time, owner = this, method = methodName, run = () => PlayerLoop.Call(this, methodName) });
+            PlayerLoop.timers.Add(new PlayerLoop.Timer { due = Time.time + time, owner = this, run = () => PlayerLoop.Call(this, methodName) });
         }
 
     }
@@ -483,9 +478,6 @@ namespace UnityEngine
             {
                 case null: return false;
                 case WaitForSeconds w: return Time.time < w.until;
-                case Coroutine c: return !c.done;
-                case AsyncOperation op: return !op.isDone;
-                case WWW www: return !www.isDone;
                 default: return false;
             }
         }
@@ -510,11 +502,6 @@ namespace UnityEngine
                     continue;
                 }
                 object current = top.Current;
-                if (current is IEnumerator nested)
-                {
-                    stack.Push(nested);
-                    continue;
-                }
                 if (current is WaitForSeconds w) w.until = Time.time + w.seconds;
                 waitingOn = current;
                 return;

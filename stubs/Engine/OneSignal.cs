@@ -14,26 +14,17 @@ public static class OneSignal
 
     static NotificationReceived notificationDelegate;
 
-    /// <summary>(host) Whether the device is subscribed, as the last SetSubscription left it.</summary>
-    public static bool subscribed { get; private set; }
-
-    /// <summary>(host) Whether notifications show while the app is in front.</summary>
-    public static bool notificationsWhenActive { get; private set; }
-
     public static void Init(string appId, string googleProjectNumber, NotificationReceived inNotificationDelegate, bool autoRegister)
     {
         notificationDelegate = inNotificationDelegate;
-        subscribed = autoRegister;
     }
 
     public static void SetSubscription(bool enable)
     {
-        subscribed = enable;
     }
 
     public static void EnableNotificationsWhenActive(bool enable)
     {
-        notificationsWhenActive = enable;
     }
 
     /// <summary>Answers the install's push id and token at once.</summary>

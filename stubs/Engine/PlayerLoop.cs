@@ -14,7 +14,6 @@ namespace UnityEngine
         {
             public float due;
             public MonoBehaviour owner;
-            public string method;
             public Action run;
         }
 
@@ -24,7 +23,7 @@ namespace UnityEngine
         internal static readonly List<Timer> timers = new List<Timer>();
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         static readonly List<string> sceneIndexes = new List<string>();
-        static readonly List<(string name, bool additive, AsyncOperation op)> pendingLoads = new List<(string, bool, AsyncOperation)>();
+        static readonly List<(string name, bool additive)> pendingLoads = new List<(string, bool)>();
         internal static int transfersInFlight;
 
         /// <summary>(host) True while a WWW transfer is running: game time should then follow real time.</summary>
@@ -96,10 +95,6 @@ namespace UnityEngine
                 timers.Remove(t);
                 if (t.owner == null || !t.owner.destroyed) t.run();
             }
-            foreach (var b in Behaviours())
-            {
-                if (b.started && !b.destroyed && b.isActiveAndEnabled) Call(b, "LateUpdate");
-            }
             GUI.BeginFrame();
             foreach (var b in Behaviours())
             {
@@ -122,8 +117,6 @@ namespace UnityEngine
                 var load = pendingLoads[0];
                 pendingLoads.RemoveAt(0);
                 LoadNow(load.name, load.additive);
-                load.op.isDone = true;
-                load.op.progress = 1f;
             }
         }
 
@@ -182,9 +175,8 @@ namespace UnityEngine
 
         internal static AsyncOperation QueueLoad(string name, bool additive)
         {
-            var op = new AsyncOperation();
-            pendingLoads.Add((name, additive, op));
-            return op;
+            pendingLoads.Add((name, additive));
+            return new AsyncOperation();
         }
 
         static void LoadNow(string name, bool additive)
@@ -222,10 +214,9 @@ namespace UnityEngine
                 methods[key] = method;
             }
             if (method == null) return false;
-            object result;
             try
             {
-                result = method.Invoke(target, method.GetParameters().Length == 0 ? null : args);
+                method.Invoke(target, method.GetParameters().Length == 0 ? null : args);
             }
             catch (TargetInvocationException e)
             {
@@ -233,7 +224,6 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException);
                 return true;
             }
-            if (result is System.Collections.IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
             return true;
         }
     }
@@ -249,8 +239,6 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
     }
 
     public enum RuntimePlatform
