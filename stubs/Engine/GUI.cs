@@ -6,12 +6,6 @@ namespace UnityEngine
 {
     public sealed class GUILayoutOption
     {
-        internal readonly string text;
-
-        internal GUILayoutOption(string text)
-        {
-            this.text = text;
-        }
     }
 
     public static class GUI
@@ -48,9 +42,10 @@ namespace UnityEngine
             return pressed.Remove(label);
         }
 
+        /// <summary>A missing texture (null, or destroyed as by AssetBundle.Unload(true)) draws nothing.</summary>
         public static void DrawTexture(Rect position, Texture image)
         {
-            Write("Texture " + (image == null ? "none" : image.name) + " " + position);
+            if (image != null) Write("Texture " + image.name + " " + position);
         }
     }
 
@@ -81,7 +76,7 @@ namespace UnityEngine
 
         public static GUILayoutOption Width(float width)
         {
-            return new GUILayoutOption("width " + width);
+            return new GUILayoutOption();
         }
     }
 }
