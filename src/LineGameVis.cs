@@ -61,6 +61,7 @@ public class LineGameVis : MonoBehaviour
         {
             if (IsJudged(key))
             {
+                key.runtime.timeAway = TimeAway(key);
                 continue;
             }
             float away = TimeAway(key);
@@ -103,7 +104,6 @@ public class LineGameVis : MonoBehaviour
     {
         key.runtime.isHit = hit;
         key.runtime.isMiss = !hit;
-        key.runtime.timeAway = 0f;
         if (key.runtime.gameObjIndex >= 0)
         {
             notesPool.Release(key.runtime.gameObjIndex);

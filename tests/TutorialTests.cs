@@ -73,8 +73,8 @@ public class TutorialTests : EngineTest
         Assert.Equal((0f, 3f), (keys[4].value2, keys[3].value2));
     }
 
-    /// <summary>Plays as the host: taps each key as it reaches the bar (not those in skip), holds chains, clicks explanations.</summary>
-    static List<Step> Play(TutorialScreen screen, params int[] skip)
+    /// <summary>Plays as the host: taps each key as it reaches the bar (those in early 0.1 s before, not those in skip), holds chains, clicks explanations.</summary>
+    static List<Step> Play(TutorialScreen screen, int[] early, params int[] skip)
     {
         var tutorial = screen.tutorial;
         var holding = new Dictionary<int, int>();
@@ -88,7 +88,7 @@ public class TutorialTests : EngineTest
             foreach (KeyMeta key in SequenceData.keyMetas)
             {
                 bool body = key.isChained && key.indexInChain > 0;
-                if (!body && !key.runtime.isHit && !key.runtime.isMiss && key.runtime.timeAway != 0f && key.runtime.timeAway < 0.02f && !skip.Contains(key.id))
+                if (!body && !key.runtime.isHit && !key.runtime.isMiss && key.runtime.timeAway != 0f && key.runtime.timeAway < (early.Contains(key.id) ? 0.1f : 0.02f) && !skip.Contains(key.id))
                 {
                     screen.tapBarScript.Press(key.line);
                     holding[key.line] = key.isChained ? key.endId : key.id;
@@ -122,10 +122,12 @@ public class TutorialTests : EngineTest
 
         var screen = UnityEngine.Object.FindObjectOfType<TutorialScreen>();
         Assert.False(screen.quitButton.activeSelf);
-        var steps = Play(screen, 7, 35);
-        // Every step in play order; note 7 and the hold at 35 were missed, the others played.
-        Assert.Equal(Enum.GetValues<Step>().Skip(1), steps);
+        var steps = Play(screen, new[] { 0, 17 }, 7, 35);
+        // Every step in play order (note 0, tapped early, passes its prompt A1_2 within a frame); the hold
+        // at 17 was tapped early too, note 7 and the hold at 35 were missed, the others played.
+        Assert.Equal(Enum.GetValues<Step>().Skip(1).Where(step => step != Step.A1_2), steps);
         Assert.True(SequenceData.keyMetas[7].runtime.isMiss && SequenceData.keyMetas[35].chain.isMiss);
+        Assert.True(SequenceData.keyMetas[0].runtime.isHit && SequenceData.keyMetas[17].chain.isCompleted);
         Assert.True(SequenceData.keyMetas[8].chain.isCompleted && SequenceData.keyMetas[44].chain.isCompleted);
         Assert.True(screen.quitButton.activeSelf && Tutorial.WasTutorialCompleted(TutorialType.BasicGamePlay));
 
