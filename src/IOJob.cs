@@ -17,6 +17,7 @@ public class IOJob
     public bool IsDoneSuccess { get; private set; }
     public bool IsDoneFailure { get; private set; }
     public bool IsAborted { get; private set; }
+    public string Error { get; private set; }
 
     public object Asset
     {
@@ -66,6 +67,7 @@ public class IOJob
                 File.WriteAllBytes(cachePath, bytes);
             }
         }
+        Error = error;
         IsDoneSuccess = error == null;
         IsDoneFailure = error != null;
         IsDone = true;

@@ -245,6 +245,7 @@ public class PatchServer
             List<PatchFileInfo> files = job.IsDoneSuccess ? PatchJSON.Parse<List<PatchFileInfo>>((job.Asset as WWW).text, "files") : null;
             if (files == null)
             {
+                session.serverHashData = null;
                 Fail(session, job, "Cannot get the file list of " + session.spaceName + ": " + JobError(job));
                 return;
             }
@@ -336,7 +337,6 @@ public class PatchServer
 
     private static string JobError(IOJob job)
     {
-        WWW www = job.Asset as WWW;
-        return www != null && www.error != null ? www.error : "no patch data";
+        return job.Error != null ? job.Error : "no patch data";
     }
 }

@@ -95,21 +95,47 @@ public class PatchTests : EngineTest
     public void AFailedDownloadCallsFailAndARetryCompletesIt()
     {
         sample.SendMessage("StartWithCallback");
-        bool stopped = false;
-        PatchServer.Instance.GetSession(Space).StateChangedEvent += (from, to) =>
+        PatchSession session = PatchServer.Instance.GetSession(Space);
+        FieldInfo files = typeof(PatchSession).GetField("patchFiles", BindingFlags.NonPublic | BindingFlags.Instance);
+        int changes = 0;
+        session.StateChangedEvent += (from, to) =>
         {
-            if (to == PatchDownloadState.DownloadPatchFiles && !stopped)
+            // The start asks for the file list with a stale hash, as when the space changed after the
+            // hash was read. The first retry's download is told a byte more for the first file; the
+            // second one gets the size back and finds the server stopped.
+            if (++changes == 1)
             {
-                stopped = true;
+                session.serverHashData.hash = "stale";
+            }
+            if (changes == 4 || changes == 5)
+            {
+                ((List<PatchFileInfo>)files.GetValue(session))[0].size += changes == 4 ? 1 : -1;
+            }
+            if (changes == 5)
+            {
                 TestServer.Stop();
             }
         };
-        PatchSession session = Session(PatchServer.Instance, Space);
+        session = Session(PatchServer.Instance, Space);
+        Assert.Equal(PatchDownloadResult.Failed, session.Result);
+        Assert.Equal(PatchDownloadState.CheckPatchFromServer, session.State);
+        Assert.StartsWith("Cannot get the file list ", session.errorMessage);
+        Assert.Equal(1, failed);
+
+        // The retry reads the hash again and gets to the download.
+        sample.SendMessage("RetrySessionWithCallback");
+        session = Session(PatchServer.Instance, Space);
+        Assert.Equal(PatchDownloadState.DownloadPatchFiles, session.State);
+        Assert.Equal("Cannot download Android/bundle.txt of " + Space + ": got 39 bytes, expected 40", session.errorMessage);
+        Assert.Equal(2, failed);
+
+        sample.SendMessage("RetrySessionWithCallback");
+        session = Session(PatchServer.Instance, Space);
         TestServer.Start();
         Assert.Equal(PatchDownloadResult.Failed, session.Result);
         Assert.Equal(PatchDownloadState.DownloadPatchFiles, session.State);
         Assert.StartsWith("Cannot download ", session.errorMessage);
-        Assert.Equal(1, failed);
+        Assert.Equal(3, failed);
         Assert.Equal(0, session.patchVersion);
 
         sample.SendMessage("RetrySessionWithCallback");
