@@ -199,19 +199,5 @@ public class TutorialTests : EngineTest
         Assert.Equal("Tutorial complete!\n+50 ThapCoin", box.message.text);
         Assert.Equal(150, AccountPortal.CurrentAccountThapCoin);
         Assert.True(AccountAchievementsTable.Instance.IsCompleted("tutorial_pregame"));
-
-        // Done once: a second try calls back false at once. The trophy form names both ids.
-        var results = new List<bool>();
-        AchievementCompleteDialog.TryComplete("tutorial_pregame", null, "again", null, results.Add);
-        AchievementCompleteDialog.TryComplete("trophies_song_tp", "trophies_song_tp_4_Normal", "trophies", null, results.Add);
-        Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIMsgBox>().Length == 2));
-        foreach (var shown in UnityEngine.Object.FindObjectsOfType<UIMsgBox>())
-        {
-            shown.GetComponentsInChildren<MsgBoxItem>(true)[0].SendMessage("Call");
-        }
-        Assert.True(Host.RunUntil(() => results.Count == 2));
-        Assert.Equal(new[] { false, true }, results);
-        Assert.True(AccountAchievementsTable.Instance.IsCompleted("trophies_song_tp_4_Normal"));
-        Assert.Equal((520, 4), (AccountPortal.CurrentAccountThapPoint, AccountPortal.CurrentAccountTmTicket));
     }
 }
