@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using UnityEngine;
 
-public static partial class Download
+public static class Download
 {
     /// <summary>
     /// Fetches a URL (file:// reads a local file); noCache asks caches on the way for a fresh copy.
@@ -32,5 +33,24 @@ public static partial class Download
             instruction.wwwHeaders = new Dictionary<string, string> { { "Cache-Control", "no-cache" } };
         }
         return instruction;
+    }
+
+    /// <summary>
+    /// Where ProfilePicture keeps the signed-in user's picture.
+    /// </summary>
+    public static string FacebookProfilePictureCacheFolder
+    {
+        get { return Path.Combine(Application.persistentDataPath, "FacebookProfilePicture"); }
+    }
+
+    /// <summary>
+    /// Forgets the cached pictures, so the next UpdateUI fetches the current user's.
+    /// </summary>
+    public static void DeleteFacebookProfilePictureCache()
+    {
+        foreach (string file in FileIOHelper.GetFiles(FacebookProfilePictureCacheFolder, null))
+        {
+            FileIOHelper.Delete(file);
+        }
     }
 }

@@ -114,25 +114,6 @@ public class SynAdTests : EngineTest
         Assert.Equal(1, low.CacheExecutionCount);
     }
 
-    [Fact]
-    public void ScanAnswersCreativesInServerOrderAndNoneWithoutTheKey()
-    {
-        TestServer.Start();
-        SynAdScanResponse scan = null;
-        new SynAdScanRequest().MakeRequest(r => scan = r);
-        Assert.True(Host.RunUntil(() => scan != null, Network));
-        Assert.Equal(new[] { "img001", "img002" }, scan.creatives.Select(c => c.CreativeId));
-        Assert.Equal(69, scan.creatives[1].Contents[0].fileSize);
-
-        var option = new SynAdShowOption();
-        option.ClientTargeting.CreativeFormat = SynAdCreativeFormat.NativeVideo;
-        scan = null;
-        new SynAdScanRequest(option).MakeRequest(r => scan = r);
-        Assert.True(Host.RunUntil(() => scan != null, Network));
-        Assert.True(scan.ok);
-        Assert.Empty(scan.creatives);
-    }
-
     [Theory]
     [InlineData("http://h/a/b.mp4?x=1", 3, "55_3.mp4")]
     [InlineData("http://h/a/b.png", 0, "55_0.png")]

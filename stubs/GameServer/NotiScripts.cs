@@ -18,28 +18,25 @@ namespace GameServer
                 return Reply.Error(400, "onesigid missing");
             }
             Dictionary<string, object> reply = Reply.Ok();
-            lock (records)
+            Dictionary<string, object> record;
+            if (request["filter"] != "status")
             {
-                Dictionary<string, object> record;
-                if (request["filter"] != "status")
+                record = new Dictionary<string, object>
                 {
-                    record = new Dictionary<string, object>
-                    {
-                        { "subscribe", request["subscribe"] == "1" ? "Yes" : "No" },
-                        { "accountId", request["aid"] },
-                        { "appRegionId", request["appregionid"] },
-                        { "userRegionId", request["userregionid"] },
-                    };
-                    records[oneSigId] = record;
-                }
-                else if (!records.TryGetValue(oneSigId, out record))
-                {
-                    record = new Dictionary<string, object> { { "subscribe", "No" } };
-                }
-                foreach (KeyValuePair<string, object> field in record)
-                {
-                    reply[field.Key] = field.Value;
-                }
+                    { "subscribe", request["subscribe"] == "1" ? "Yes" : "No" },
+                    { "accountId", request["aid"] },
+                    { "appRegionId", request["appregionid"] },
+                    { "userRegionId", request["userregionid"] },
+                };
+                records[oneSigId] = record;
+            }
+            else if (!records.TryGetValue(oneSigId, out record))
+            {
+                record = new Dictionary<string, object> { { "subscribe", "No" } };
+            }
+            foreach (KeyValuePair<string, object> field in record)
+            {
+                reply[field.Key] = field.Value;
             }
             return reply;
         }
