@@ -48,16 +48,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static int seedValue;
-
-        public static int seed
-        {
-            get { return seedValue; }
-            set
-            {
-                seedValue = value;
-            }
-        }
+        public static int seed { get; set; }
     }
 
     public static class Mathf

@@ -456,7 +456,7 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        readonly IEnumerator routine;
         object waitingOn;
         internal bool done;
         internal int frame = Time.frameCount;
@@ -464,22 +464,12 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            stack.Push(routine);
+            this.routine = routine;
         }
 
         internal bool Holds(IEnumerator routine)
         {
-            return stack.Contains(routine);
-        }
-
-        bool Waiting()
-        {
-            switch (waitingOn)
-            {
-                case null: return false;
-                case WaitForSeconds w: return Time.time < w.until;
-                default: return false;
-            }
+            return this.routine == routine;
         }
 
         internal void Advance()
@@ -490,23 +480,15 @@ namespace UnityEngine
                 done = true;
                 return;
             }
-            if (Waiting()) return;
-            waitingOn = null;
+            if (waitingOn is WaitForSeconds waiting && Time.time < waiting.until) return;
             frame = Time.frameCount;
-            while (stack.Count > 0)
+            if (!routine.MoveNext())
             {
-                var top = stack.Peek();
-                if (!top.MoveNext())
-                {
-                    stack.Pop();
-                    continue;
-                }
-                object current = top.Current;
-                if (current is WaitForSeconds w) w.until = Time.time + w.seconds;
-                waitingOn = current;
+                done = true;
                 return;
             }
-            done = true;
+            waitingOn = routine.Current;
+            if (waitingOn is WaitForSeconds w) w.until = Time.time + w.seconds;
         }
     }
 
