@@ -30,8 +30,9 @@ public class ChartboostPlacement : MonoBehaviour, IAdPlacement
 	{
 		location = null;
 		if (onFinished != null) {
-			onFinished(adShown);
+			Action<bool> finished = onFinished;
 			onFinished = null;
+			finished(adShown);
 		}
 	}
 

@@ -390,6 +390,7 @@ public class FacebookSignIn : MonoBehaviour
             Collider[] all = UnityEngine.Object.FindObjectsOfType<Collider>();
             foreach (var one in all)
             {
+                if (one.enabled)
                 {
                     disabledColliders.Add(one);
                     one.enabled = false;

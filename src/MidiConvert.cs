@@ -56,7 +56,8 @@ public class MidiConvert
         //
         for (int track = 0; track < midiFile.Tracks; track++) {
             foreach (var midiEvent in midiFile.Events[track]) {
-                if (midiEvent.CommandCode == MidiCommandCode.NoteOn) {
+                // A NoteOn of velocity 0 ends a note, as a NoteOff does.
+                if (MidiEvent.IsNoteOn (midiEvent)) {
                     var noteOnEvent = midiEvent as NoteOnEvent;
                     float onKeyBeat = noteOnEvent.AbsoluteTime * speed;
 

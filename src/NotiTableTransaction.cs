@@ -33,7 +33,7 @@ public static class NotiTableTransaction {
         //Determine URL
         string endpoint = string.IsNullOrEmpty(customEndpoint) ? ServerSettings.ResolvedServerEndPoint[0] : customEndpoint;
         string url = endpoint + "/" + script;
-        url += "?aid=" + AccountPortal.CurrentAccountID + "&os=" + SystemInfo.operatingSystem + "&appregionid=" + AppRegionMeta.DetectedAppRegionId + "&userregionid=" + AppRegionMeta.DetectedUserRegionId;
+        url += "?aid=" + AccountPortal.CurrentAccountID + "&os=" + Uri.EscapeDataString(SystemInfo.operatingSystem) + "&appregionid=" + AppRegionMeta.DetectedAppRegionId + "&userregionid=" + AppRegionMeta.DetectedUserRegionId;
         // Extra parameters start with "&" because the base query is already open.
         url += addUrlParams;
 

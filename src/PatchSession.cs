@@ -212,6 +212,6 @@ public class PatchSession
 		isRetryWriteManifest = false;
 
 		_urlFallbackState = ServerUrlFallbackState.ServerS3;
-		_isAlreadyUsedFallbackUrl = true;
+		_isAlreadyUsedFallbackUrl = false;
 	}
 }

@@ -21,8 +21,9 @@ public class RevMobPlacement : MonoBehaviour, IAdPlacement, IRevMobListener
 	{
 		placementId = null;
 		if (onFinished != null) {
-			onFinished(adShown);
+			Action<bool> finished = onFinished;
 			onFinished = null;
+			finished(adShown);
 		}
 	}
 

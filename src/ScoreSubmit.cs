@@ -47,7 +47,7 @@ public static class ScoreSubmit
             + "&ss=" + score
             + "&sc=" + combo
             + "&sp=" + perfect
-            + "&acy=" + accuracy
+            + "&acy=" + accuracy.ToString(System.Globalization.CultureInfo.InvariantCulture)
             + "&m=" + GameModeKeys.GetModeString(mode)
             + "&d=" + difficulty;
         // Flags are appended only when true; absence means false to the server.

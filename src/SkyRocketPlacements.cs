@@ -149,19 +149,16 @@ public class SkyRocketPlacement : MonoBehaviour, IAdPlacement
 		this.displayAdDelay = displayAdDelay;
 		
 		expireOverAll = 0.0f;
-		// expireOverAll starts at zero, so there is no timeout until a success event arrives.
+		// Without a success event Update ends the display after 15 seconds.
 		expireWaitShow = 15.0f;
 	}
 	
 	private void DisplayAdDone()
 	{
-		if (OnDone != null)
-		{
-			OnDone();
-		}
+		System.Action done = OnDone;
 		
 		// adWasShown is left as it is so the callback can read the outcome; it is reset at the
-		// next DisplayAd.
+		// next DisplayAd. The state is cleared before the callback, which may start the next ad.
 		this.OnDone = null;
 		
 		waitCountDown = 0.0f;
@@ -171,6 +168,11 @@ public class SkyRocketPlacement : MonoBehaviour, IAdPlacement
 		
 		expireOverAll = 0.0f;
 		expireWaitShow = 0.0f;
+		
+		if (done != null)
+		{
+			done();
+		}
 	}
 	
 	public void UpdateTargetingParameters(params string[] parametersString)
@@ -303,6 +305,15 @@ public class SkyRocketPlacement : MonoBehaviour, IAdPlacement
 					DisplayAdDone();
 				}
 			}
+			
+			if (expireWaitShow > 0.0f)
+			{
+				expireWaitShow -= Time.deltaTime;
+				if (expireWaitShow <= 0.0f)
+				{
+					DisplayAdDone();
+				}
+			}
 		}
 	}
 	
@@ -312,7 +323,7 @@ public class SkyRocketPlacement : MonoBehaviour, IAdPlacement
 		string text = placementName + "\n";
 		for (int a=0;a<eventlist.Count;a++)
 		{
-			text += a + ") " + eventlist[a].ToString();
+			text += a + ") " + eventlist[a].ToString() + "\n";
 		}
 		
 		return text;

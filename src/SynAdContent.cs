@@ -47,8 +47,8 @@ public class SynAdContent
             this.metaData = new Dictionary<string, string> ();
             foreach (var entry in metains) {
                 // Meta values of any JSON type become strings through ToString, so numbers arrive
-                // as text such as "3".
-                this.metaData.Add (entry.Key, entry.Value.ToString ());
+                // as text such as "3"; a null stays null.
+                this.metaData.Add (entry.Key, entry.Value != null ? entry.Value.ToString () : null);
             }
         }
     }
@@ -149,9 +149,9 @@ public class SynAdContent
         if (!CachePathStaysInFolder ())
             return;
 
-        // Every file starting with this contentId except the current version's name is deleted,
-        // which removes old versions.
-        var files = FileIOHelper.GetFiles (AbsoluteCacheFolder, contentId + "*");
+        // Every file named this contentId, "_" and a version except the current version's name is
+        // deleted, which removes old versions.
+        var files = FileIOHelper.GetFiles (AbsoluteCacheFolder, contentId + "_*");
         foreach (var file in files) {
             if (Path.GetFileName (file) != FileName)
                 FileIOHelper.Delete (file);
@@ -214,8 +214,8 @@ public class SynAdContent
         }
 
         // A second Load while the first is still running gets null at once instead of joining the
-        // job.
-        if (loadJob == null) {
+        // job; one after a failed job starts a new one.
+        if (!IsLoading) {
             IOInstruction instruction = new IOInstruction ();
             instruction.relativeCachePath = RelativeCachePath;
             instruction.callback = (j) =>

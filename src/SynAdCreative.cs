@@ -48,7 +48,7 @@ public class SynAdCreative
         if (metains != null) {
             this.MetaData = new Dictionary<string, string> ();
             foreach (var entry in metains) {
-                this.MetaData.Add (entry.Key, entry.Value.ToString ());
+                this.MetaData.Add (entry.Key, entry.Value != null ? entry.Value.ToString () : null);
             }
         }
 
@@ -271,7 +271,7 @@ public class SynAdCreative
         get{ 
             // With Cache run 1 or 2 times a retry is still allowed; from the 3rd run on, a
             // creative that is still not ready counts as failed.
-            return CacheExecutionCount >= 1 && !ShouldRetryCache;
+            return CacheExecutionCount >= 1 && !ShouldRetryCache && !IsReady;
         }
     }
 

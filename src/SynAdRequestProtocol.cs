@@ -137,7 +137,7 @@ public abstract class SynAdRequestBase<TResponse> : SynAdRequestBase where TResp
         callback (response);
         // The job is cleared after the callback, so Abort called from inside the callback still
         // reaches the finished job.
-        job = null;
+        this.job = null;
     }
 }
 #endregion

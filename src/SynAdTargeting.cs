@@ -100,7 +100,7 @@ public class SynAdTargeting
         var tags = SynAdHelper.TryGetDictionary (decoded, SynAdTargetingKey.CustomTags, (Dictionary<string, object>)null);
         if (tags != null) {
             foreach (var entry in tags) {
-                CustomTags [entry.Key] = entry.Value.ToString ();
+                CustomTags [entry.Key] = entry.Value != null ? entry.Value.ToString () : null;
             }
         }
     }

@@ -30,8 +30,8 @@ public class TestAd : MonoBehaviour {
 	}
 	void Update()
 	{
-		// Runs once, on the first frame after the download completes.
-		if(!setup && adload.isDone)
+		// Runs once, on the first frame after the download completes without error.
+		if(!setup && adload.isDone && string.IsNullOrEmpty(adload.error))
 		{
 			Setup(adload.assetBundle);
 			setup = true;
@@ -61,7 +61,7 @@ public class TestAd : MonoBehaviour {
 	
 	void OnGUI()
 	{
-		if(adload.isDone)
+		if(adload.isDone && string.IsNullOrEmpty(adload.error))
 		{
 			GUILayout.Label("Done : "+adload.size);
 		}

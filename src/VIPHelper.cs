@@ -25,7 +25,7 @@ public static class VIPHelper {
                 }
                 if ( hours < 1) {
                     text.Append(" " + Locale.Strings.minute);
-                } else if ( hours > 1f ) {
+                } else if ( hours >= 1.5f ) {
                     text.Append(" " + Locale.Strings.vip_hours);
                 } else {
                     text.Append(" " + Locale.Strings.vip_hour);
@@ -37,7 +37,7 @@ public static class VIPHelper {
             // 36 hours is 1.5 days, shown as "2" with the plural.
             float inDays = hours/24;
             text.Append( ((int)(inDays + 0.5)).ToString("0") );
-            if (inDays > 1) {
+            if (inDays >= 1.5f) {
                 text.Append(" " + Locale.Strings.vip_days );
             } else {
                 text.Append(" " + Locale.Strings.vip_day);

@@ -42,10 +42,11 @@ public class AdNetworkTests : EngineTest
         Seconds(3);
         Assert.Equal(new[] { false, true }, results);
 
+        // A callback may ask for the next ad at once.
         AdPlugins.Fail = true;
-        ChartboostAd.Instance.GetAdPlacement(AdPlacementType.Ending).ShowAd(results.Add);
+        ChartboostAd.Instance.GetAdPlacement(AdPlacementType.Ending).ShowAd(shown => { results.Add(shown); ChartboostAd.Instance.GetAdPlacement(AdPlacementType.Loading).ShowAd(results.Add); });
         Seconds(3);
-        Assert.Equal(new[] { false, true, false }, results);
+        Assert.Equal(new[] { false, true, false, false }, results);
     }
 
     [Fact]
@@ -61,10 +62,11 @@ public class AdNetworkTests : EngineTest
         Assert.Equal(new[] { "RevMob YOUR_REVMOB_LOADING_PLACEMENT_ID", "Flurry Ending" }, AdPlugins.Shown);
 
         AdPlugins.Fail = true;
-        AdNetwork.GetAdNetwork(AdNetworkType.RevMob).GetAdPlacement(AdPlacementType.Splash).ShowAd(results.Add);
+        var revMob = AdNetwork.GetAdNetwork(AdNetworkType.RevMob);
+        revMob.GetAdPlacement(AdPlacementType.Splash).ShowAd(shown => { results.Add(shown); revMob.GetAdPlacement(AdPlacementType.Ending).ShowAd(results.Add); });
         flurry.GetAdPlacement(AdPlacementType.Splash).ShowAd(results.Add);
         Seconds(3);
-        Assert.Equal(new[] { true, true, false, false }, results);
+        Assert.Equal(new[] { true, true, false, false, false }, results);
         Assert.Equal("RevMob YOUR_REVMOB_SPLASH_PLACEMENT_ID", AdPlugins.Shown[2]);
     }
 
@@ -88,17 +90,19 @@ public class AdNetworkTests : EngineTest
         Assert.Equal("appversion=" + SoftwareVersion.CurrentVersionString + ",age=25,gender='f',level=3", BurstlyAds.Targeting["ending"]);
         Assert.Equal("age=25,gender='f'", SkyRocketSettings.CreateBasicTargetingString());
 
-        SkyRocket.Instance.GetAdPlacement(AdPlacementType.Loading).ShowAd(results.Add);
-        Seconds(3);
+        // The first ad's callback asks for the next one, which is shown in its turn.
+        var loading = SkyRocket.Instance.GetAdPlacement(AdPlacementType.Loading);
+        loading.ShowAd(shown => { results.Add(shown); loading.ShowAd(results.Add); });
+        Seconds(6);
         AdPlugins.Fail = true;
         SkyRocket.Instance.GetAdPlacement(AdPlacementType.Splash).ShowAd(results.Add);
         Seconds(3);
-        Assert.Equal(new[] { true, false }, results);
-        Assert.Equal(new[] { "Burstly loading", "Burstly splash" }, AdPlugins.Shown);
+        Assert.Equal(new[] { true, true, false }, results);
+        Assert.Equal(new[] { "Burstly loading", "Burstly loading", "Burstly splash" }, AdPlugins.Shown);
     }
 
     [Fact]
-    public void SkyRocketEndsAShownAdThatNeverClosesAfterSixtySeconds()
+    public void SkyRocketEndsAShownAdThatNeverClosesAfterSixtySecondsAndAnUnansweredOneAfterFifteen()
     {
         AdPlugins.AdSeconds = 600f;
         SkyRocket.Instance.GetAdPlacement(AdPlacementType.Ending).ShowAd(results.Add);
@@ -106,6 +110,15 @@ public class AdNetworkTests : EngineTest
         Assert.Empty(results);
         Seconds(15);
         Assert.Equal(new[] { true }, results);
+
+        // No SkyRocket maps this placement, so none of Burstly's answers reach it.
+        var unmapped = new GameObject("Unmapped").AddComponent<SkyRocketPlacement>();
+        unmapped.Setup("unmapped", "app", "zone");
+        unmapped.ShowAd(results.Add);
+        Seconds(14);
+        Assert.Single(results);
+        Seconds(2);
+        Assert.Equal(new[] { true, false }, results);
     }
 
     [Fact]

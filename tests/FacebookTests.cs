@@ -76,7 +76,11 @@ public class FacebookTests : EngineTest
         Assert.Equal("True False Guest", Ui());
         Assert.Same(panel.profilePicture.guestPicture, panel.profilePicture.picture.mainTexture);
 
+        // A collider the scene keeps off stays off after the panel turns the others back on.
+        var keptOff = new GameObject("KeptOff").AddComponent<Collider>();
+        keptOff.enabled = false;
         Click(panel.signInFacebook);
+        Assert.False(keptOff.enabled);
         Assert.Equal("in True " + UserId, events[0]);
         Assert.Equal(UserId, (string)Account()["facebookId"]);
         Assert.Equal(UserId, AccountPortal.CurrentAccountConnectedFacebookID);

@@ -186,6 +186,7 @@ public class PatchTests : EngineTest
 
         session.spaceName = "songs";
         session.Reset();
+        Assert.False(session.isAlreadyUsedFallbackUrl);
         Assert.Equal("shop", session.spaceName);
         Assert.Equal(PatchDownloadState.Idle, session.State);
         Assert.Equal(1, changes);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -41,7 +42,12 @@ public class RewardsTests : EngineTest
         // A failed play counts nothing; a cleared second song opens the playlist's third slot.
         ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_free", ids[1], Lane._4Key, Difficulty.Normal, 10, 1, 0, 5f, true, replies.Add);
         Assert.True(Host.RunUntil(() => replies.Count == 3));
-        ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_tp", ids[2], Lane._4Key, Difficulty.Hard, 10, 1, 0, 5f, false, replies.Add);
+        // The accuracy goes with a decimal point whatever the device's locale.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        string url = ScoreSubmit.Submit(false, AccountPortal.CurrentAccountID, "", "song_tp", ids[2], Lane._4Key, Difficulty.Hard, 10, 1, 0, 99.5f, false, replies.Add).url;
+        CultureInfo.CurrentCulture = culture;
+        Assert.Contains("&acy=99.5&", url);
         Assert.True(Host.RunUntil(() => replies.Count == 4));
         Assert.Equal(1, AccountScoresTable.Instance.GetClearCount(false, "song_free", Lane._4Key, Difficulty.Normal));
         Assert.Equal(3, replies[3].playlistMaxSlot["pl_starter"]);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GameServer;
@@ -145,12 +146,35 @@ public class SynAdTests : EngineTest
     {
         var content = Creative("c1", "112233", "http://h/a.png", 1, 1).Contents[0];
         Directory.CreateDirectory(content.AbsoluteCacheFolder);
-        foreach (string name in new[] { "112233_0.png", "112233_1.png", "999_0.png" })
+        foreach (string name in new[] { "112233_0.png", "112233_1.png", "1122334_0.png", "999_0.png" })
         {
             File.WriteAllText(Path.Combine(content.AbsoluteCacheFolder, name), "x");
         }
         content.DeleteInvalidCaches();
-        Assert.Equal(new[] { "112233_1.png", "999_0.png" }, Directory.GetFiles(content.AbsoluteCacheFolder).Select(Path.GetFileName).OrderBy(n => n));
+        Assert.Equal(new[] { "112233_1.png", "1122334_0.png", "999_0.png" }, Directory.GetFiles(content.AbsoluteCacheFolder).Select(Path.GetFileName).OrderBy(n => n));
+    }
+
+    [Fact]
+    public void ContentLoadAfterAFailedLoadTriesAgain()
+    {
+        var content = Creative("c1", "55", "http://h/a.png", 1).Contents[0];
+        var loaded = new List<WWW>();
+        content.Load(loaded.Add);
+        Assert.True(Host.RunUntil(() => loaded.Count == 1));
+        Directory.CreateDirectory(content.AbsoluteCacheFolder);
+        File.WriteAllText(content.AbsoluteCachePath, "x");
+        content.Load(loaded.Add);
+        Assert.True(Host.RunUntil(() => loaded.Count == 2));
+        Assert.Equal("x", loaded[1].text);
+    }
+
+    [Fact]
+    public void NullMetaAndTagValuesAreKept()
+    {
+        var creative = new SynAdCreative();
+        creative.DeserializeFromJson("{\"cid\":\"c1\",\"st\":{\"tags\":{\"a\":null}},\"meta\":{\"a\":null,\"b\":3},\"con\":[{\"conid\":\"55\",\"meta\":{\"a\":null,\"vidskip\":\"3\"}}]}");
+        Assert.Equal(new[] { null, "3" }, creative.MetaData.Values);
+        Assert.Equal(new[] { null, "3" }, creative.Contents[0].metaData.Values);
     }
 
     [Fact]

@@ -71,6 +71,23 @@ public class TutorialTests : EngineTest
         Assert.Equal(new[] { 1, 1, 3, 3, -1 }, keys.Select(k => k.endId));
         Assert.False(keys[4].isChained);
         Assert.Equal((0f, 3f), (keys[4].value2, keys[3].value2));
+
+        // Notes ended by NoteOns of velocity 0 make one key each.
+        var events = new MidiEventCollection(0, 480);
+        events.AddTrack();
+        events.AddEvent(new TempoEvent(500000, 0), 0);
+        foreach (long time in new long[] { 0, 240 })
+        {
+            events.AddEvent(new NoteOnEvent(time, 1, 36, 50, 0), 0);
+            events.AddEvent(new NoteEvent(time + 120, 1, MidiCommandCode.NoteOn, 36, 0), 0);
+        }
+        events.AddEvent(new MetaEvent(MetaEventType.EndTrack, 0, 360), 0);
+        events.PrepareForExport();
+        string path = Path.Combine(Application.persistentDataPath, "ends.mid");
+        MidiFile.Export(path, events);
+        SequenceData.Start();
+        MidiConvert.Convert(new MidiFile(path, false));
+        Assert.Equal(new[] { 0f, 0.5f }, SequenceData.keyMetas.Select(k => k.beat));
     }
 
     /// <summary>Plays as the host: taps each key as it reaches the bar (those in early 0.1 s before, not those in skip), holds chains, clicks explanations.</summary>

@@ -110,12 +110,11 @@ namespace Meldania.PushNotification
             string oneSigAppId = Meldania.Engine.Config.Find<OneSignalConfig>().oneSigAppId;
             string googleProjNumber = Meldania.Engine.Config.Find<OneSignalConfig>().googleProjNumber;
 
-            // Recursion ends because InitOneSigService sets isInit; if Init throws, isInit stays
-            // false and this recurses without end.
+            // Recursion ends because InitOneSigService sets isInit; if Init throws, the callback is not called.
             if (!isInit)
             {
-                InitOneSigService();
-                GetOneSigId(callback);
+                if (InitOneSigService())
+                    GetOneSigId(callback);
             }
             else
             {
