@@ -23,10 +23,10 @@ public static class PlayRequest
 	/// </summary>
 	private static void DoClientPlayClientError(int errorcode, string errormessage, Action onOk)
 	{
-		string text = Locale.Strings.clientError;
-		string text2 = Locale.Strings.unableToStartGame.Replace("XXXXX", errorcode.ToString());
-		text2 = text2 + "\n" + ClientSettings.SupportMessage;
-		MsgBox.OK("[" + errorcode + "] " + text, text2, onOk, false, null, null, false);
+		string title = Locale.Strings.clientError;
+		string message = Locale.Strings.unableToStartGame.Replace("XXXXX", errorcode.ToString());
+		message = message + "\n" + ClientSettings.SupportMessage;
+		MsgBox.OK("[" + errorcode + "] " + title, message, onOk, false, null, null, false);
 	}
 	[Obsolete]
 	public static void DoClientPlay(bool isBrivotraMode, string levelId, string shoppingBackScreen, Action buyAction, string overrideInfoBackScreen, bool showInfo, bool showBuy, Action notPlay)
@@ -53,21 +53,20 @@ public static class PlayRequest
 			MsgBox.OK(Locale.Strings.betaLocked, Locale.Strings.betaLocked_msg, null, false, null, null, false);
 			return;
 		}
-		List<string> list = new List<string>();
-		List<Action> list2 = new List<Action>();
-		list.Add(Locale.Strings.playRequestCancel);
-		list2.Add(notPlay);
+		List<string> options = new List<string>();
+		List<Action> actions = new List<Action>();
+		options.Add(Locale.Strings.playRequestCancel);
+		actions.Add(notPlay);
 		string displayName = ProductsTable.Instance.GetDisplayName(levelId);
-		string text2 = PlayRequest.PredictPlayMode(isBrivotraMode, levelId);
+		string playMode = PlayRequest.PredictPlayMode(isBrivotraMode, levelId);
 		// Each option validates again when chosen, because balances can change while the dialog is
 		// open.
-		if (text2 == "Arcade" || text2 == "DcArcade")
+		if (playMode == "Arcade" || playMode == "DcArcade")
 		{
 			if (isBrivotraMode)
 			{
-				string text3 = "[46C7C7]" + ProductsTable.Instance.GetBrivotraModeTicket(levelId) + " Ticket";
-				list.Add(text3);
-				list2.Add(delegate
+				options.Add("[46C7C7]" + ProductsTable.Instance.GetBrivotraModeTicket(levelId) + " Ticket");
+				actions.Add(delegate
 				{
 					string text12;
 					bool flag5;
@@ -98,16 +97,13 @@ public static class PlayRequest
 			}
 			else
 			{
-				bool flag = ClientSettings.IsShoppingEnabled;
-				bool flag2 = ProductsTable.Instance.IsAllowThapCoin(levelId);
+				bool shoppingEnabled = ClientSettings.IsShoppingEnabled;
+				bool thapCoinAllowed = ProductsTable.Instance.IsAllowThapCoin(levelId);
 				int discountedArcadeThapPoint = ProductsTable.Instance.GetDiscountedArcadeThapPoint(levelId);
-				if (flag)
+				if (shoppingEnabled)
 				{
-					string text4 = discountedArcadeThapPoint.ToString();
-					string text5 = Locale.Strings.playRequestUseTP;
-					text5 = text5.Replace("YYYYY", text4);
-					list.Add(text5);
-					list2.Add(delegate
+					options.Add(Locale.Strings.playRequestUseTP.Replace("YYYYY", discountedArcadeThapPoint.ToString()));
+					actions.Add(delegate
 					{
 						string text12;
 						bool flag5;
@@ -136,14 +132,11 @@ public static class PlayRequest
 						}
 					});
 				}
-				if (flag2)
+				if (thapCoinAllowed)
 				{
 					int arcadeThapCoin = ProductsTable.Instance.GetArcadeThapCoin(levelId);
-					string text6 = arcadeThapCoin.ToString();
-					string text7 = Locale.Strings.playRequestUseTC;
-					text7 = text7.Replace("YYYYY", text6);
-					list.Add(text7);
-					list2.Add(delegate
+					options.Add(Locale.Strings.playRequestUseTC.Replace("YYYYY", arcadeThapCoin.ToString()));
+					actions.Add(delegate
 					{
 						string text12;
 						bool flag5;
@@ -172,8 +165,8 @@ public static class PlayRequest
 			bool isPaid = false;
 			string currency = "free";
 			Debug.Log("=====================");
-			Debug.Log("PLAY MODE 1 " + text2);
-			if (text2 == "Free")
+			Debug.Log("PLAY MODE 1 " + playMode);
+			if (playMode == "Free")
 			{
 				int freeDailyLimit = ProductsTable.Instance.GetFreeDailyLimit(levelId);
 				int playCount = AccountPlaysTable.Instance.GetPlayCount(levelId, "FreePlay");
@@ -181,30 +174,30 @@ public static class PlayRequest
 				{
 					if (Promotions.IsFSD(levelId, false, false))
 					{
-						list.Add(Locale.Strings.playRequestFreePlay);
+						options.Add(Locale.Strings.playRequestFreePlay);
 						currency = "fsd";
 					}
 					else
 					{
-						list.Add(Locale.Strings.playRequestFreePlay);
+						options.Add(Locale.Strings.playRequestFreePlay);
 					}
 				}
 				else
 				{
-					list.Add(Locale.Strings.playRequestFreePlay);
+					options.Add(Locale.Strings.playRequestFreePlay);
 				}
 			}
-			else if (text2 == "Purchased")
+			else if (playMode == "Purchased")
 			{
 				isPaid = true;
-				list.Add(Locale.Strings.play);
+				options.Add(Locale.Strings.play);
 			}
-			else if (text2 == "Pass")
+			else if (playMode == "Pass")
 			{
 				isPaid = false;
-				list.Add(Locale.Strings.play);
+				options.Add(Locale.Strings.play);
 			}
-			list2.Add(delegate
+			actions.Add(delegate
 			{
 				TheGame.Load(levelId, isPaid, currency, items);
 			});
@@ -212,17 +205,16 @@ public static class PlayRequest
 		// Pads the option list with nulls up to three entries. The Info button is added only while
 		// fewer than four slots are in use, so it lands in the fourth slot. If there are already
 		// four or more options, it is left out.
-		int num = 4 - list.Count - 1;
-		for (int k = 0; k < num; k++)
+		int padCount = 4 - options.Count - 1;
+		for (int k = 0; k < padCount; k++)
 		{
-			list.Add(null);
-			list2.Add(null);
+			options.Add(null);
+			actions.Add(null);
 		}
-		bool flag4 = showInfo && list.Count < 4 && Application.loadedLevelName != typeof(SongInfoScreen).Name;
-		if (flag4)
+		if (showInfo && options.Count < 4 && Application.loadedLevelName != typeof(SongInfoScreen).Name)
 		{
-			list.Add("[FFE87C]" + Locale.Strings.playRequestInfo);
-			list2.Add(delegate
+			options.Add("[FFE87C]" + Locale.Strings.playRequestInfo);
+			actions.Add(delegate
 			{
 				ScreenFader.FadeIn(2f, new Action(delegate
 				{
@@ -232,7 +224,7 @@ public static class PlayRequest
 				}));
 			});
 		}
-		string text8 = null;
+		string expireWarning = null;
 		if (!InventoryTable.Instance.HasProduct(levelId))
 		{
 			string expireDate = ProductsTable.Instance.GetExpireDate(true, levelId);
@@ -249,59 +241,54 @@ public static class PlayRequest
 					string timeSpanString = DateTimeLib.GetTimeSpanString(timeSpan, 15);
 					if (!string.IsNullOrEmpty(timeSpanString))
 					{
-						text8 = Locale.Strings.expireWarning1;
-						text8 = text8.Replace("XXXXX", "\"" + timeSpanString + "\"");
+						expireWarning = Locale.Strings.expireWarning1;
+						expireWarning = expireWarning.Replace("XXXXX", "\"" + timeSpanString + "\"");
 						bool flag7 = ProductPurchase.IsBuyable(isBrivotraMode, levelId);
 						if (flag7)
 						{
-							text8 = text8 + "\n[AAFC57]" + Locale.Strings.expireWarning2;
+							expireWarning = expireWarning + "\n[AAFC57]" + Locale.Strings.expireWarning2;
 						}
 					}
 				}
 			}
 		}
-		string text9 = Locale.Strings.play + " (" + GameModeKeys.GetLevelName(TheGame.Difficulty) + ")";
-		string text10 = "\"" + displayName + "\"";
-		string text11 = Locale.Strings.playRequest;
-		text11 = text11.Replace("XXXXX", text10);
-		string text13 = "[FFFFFF]" + text11;
-		bool flag8 = !string.IsNullOrEmpty(text8);
-		if (flag8)
+		string title = Locale.Strings.play + " (" + GameModeKeys.GetLevelName(TheGame.Difficulty) + ")";
+		string message = "[FFFFFF]" + Locale.Strings.playRequest.Replace("XXXXX", "\"" + displayName + "\"");
+		if (!string.IsNullOrEmpty(expireWarning))
 		{
-			text13 = text8 + "\n" + text13;
+			message = expireWarning + "\n" + message;
 		}
-		if (text2 == "Arcade" || text2 == "DcArcade")
+		if (playMode == "Arcade" || playMode == "DcArcade")
 		{
 			// Shows the locked-out title only when no coin play and no shop is available and the
 			// free limit is reached. Otherwise reaching the limit just appends a note.
 			bool flag9 = !ProductsTable.Instance.IsAllowThapCoin(levelId) && !ClientSettings.IsShoppingEnabled && AccountPlaysTable.Instance.ReachedFreeLimit(levelId);
 			if (flag9)
 			{
-				text9 = "Free limit reached";
-				text13 = "You can play \"" + displayName + "\" again tomorrow.";
+				title = "Free limit reached";
+				message = "You can play \"" + displayName + "\" again tomorrow.";
 			}
 			else
 			{
 				bool flag10 = AccountPlaysTable.Instance.ReachedFreeLimit(levelId);
 				if (flag10)
 				{
-					text13 = text13 + "\n[FFE87C]" + Locale.Strings.freeLimitReached;
+					message = message + "\n[FFE87C]" + Locale.Strings.freeLimitReached;
 				}
 			}
 		}
-		else if (text2 == "Free")
+		else if (playMode == "Free")
 		{
 			int freeDailyLimit2 = ProductsTable.Instance.GetFreeDailyLimit(levelId);
 			bool flag11 = freeDailyLimit2 > 0;
 			if (flag11)
 			{
 				int playCount2 = AccountPlaysTable.Instance.GetPlayCount(levelId, "FreePlay");
-				string text14 = Locale.Strings.freeLimitInform;
-				text14 = text14.Replace("ZZZZZ", "[FFFFFF]" + ProductsTable.Instance.GetFreeQuotaLeft(levelId) + "[AAFC57]");
-				text13 = text13 + "\n[AAFC57]" + text14;
+				string freeLimitInform = Locale.Strings.freeLimitInform.Replace("ZZZZZ", "[FFFFFF]" + ProductsTable.Instance.GetFreeQuotaLeft(levelId) + "[AAFC57]");
+				message = message + "\n[AAFC57]" + freeLimitInform;
 			}
 		}
-		MsgBox.Show(text9, text13, list.ToArray(), list2.ToArray(), false, null, null, false);
+		MsgBox.Show(title, message, options.ToArray(), actions.ToArray(), false, null, null, false);
 	}
 	/// <summary>
 	/// Shared precondition for every StartGame_* entry. Brivotra mode needs account level 1 or
@@ -310,16 +297,14 @@ public static class PlayRequest
 	/// </summary>
 	private static bool CheckRequirement()
 	{
-		bool flag = TheGame.IsBrivotraMode && AccountPortal.CurrentAccountLevel < 1;
-		if (flag)
+		if (TheGame.IsBrivotraMode && AccountPortal.CurrentAccountLevel < 1)
 		{
-			string text = Locale.Strings.brivotraModeLevelLimit;
-			text = text.Replace("XXXXX", 1.ToString());
-			MsgBox.OK("Brivotra Mode", text, null, false, null, null, false);
+			string message = Locale.Strings.brivotraModeLevelLimit;
+			message = message.Replace("XXXXX", 1.ToString());
+			MsgBox.OK("Brivotra Mode", message, null, false, null, null, false);
 			return false;
 		}
-		bool flag2 = !ClientSettings.IsAccountCanPlayBeta;
-		if (flag2)
+		if (!ClientSettings.IsAccountCanPlayBeta)
 		{
 			MsgBox.OK(Locale.Strings.betaLocked, Locale.Strings.betaLocked_msg, null, false, null, null, false);
 			return false;
@@ -328,15 +313,13 @@ public static class PlayRequest
 	}
 	public static void StartGame_TrialPlay(string levelId, Action starting = null)
 	{
-		bool flag = !PlayRequest.CheckRequirement();
-		if (!flag)
+		if (PlayRequest.CheckRequirement())
 		{
 			bool isPaid = false;
 			string currency = "trial";
 			MeldaniaAnalyticsTagManager.TrackEventGamePlayCost("Trial", ProductsTable.Instance.GetName(levelId), 0L);
 			MeldaniaAnalyticsTagManager.TrackScreenTrialSongStart();
-			bool flag2 = starting != null;
-			if (flag2)
+			if (starting != null)
 			{
 				starting();
 			}
@@ -345,8 +328,7 @@ public static class PlayRequest
 	}
 	public static void StartGame_FreePlay(string levelId, PreGameItemMeta[] items, Action starting = null)
 	{
-		bool flag = !PlayRequest.CheckRequirement();
-		if (!flag)
+		if (PlayRequest.CheckRequirement())
 		{
 			bool isPaid = false;
 			string currency = "free";
@@ -358,8 +340,7 @@ public static class PlayRequest
 				currency = "fsd";
 			}
 			MeldaniaAnalyticsTagManager.TrackEventGamePlayCost("Free", ProductsTable.Instance.GetName(levelId), 0L);
-			bool flag3 = starting != null;
-			if (flag3)
+			if (starting != null)
 			{
 				starting();
 			}
@@ -371,14 +352,12 @@ public static class PlayRequest
 	/// </summary>
 	public static void StartGame_PurchasedPlay(string levelId, PreGameItemMeta[] items, Action starting = null)
 	{
-		bool flag = !PlayRequest.CheckRequirement();
-		if (!flag)
+		if (PlayRequest.CheckRequirement())
 		{
 			bool isPaid = true;
 			string currency = "free";
 			MeldaniaAnalyticsTagManager.TrackEventGamePlayCost("Purchased", ProductsTable.Instance.GetName(levelId), 0L);
-			bool flag2 = starting != null;
-			if (flag2)
+			if (starting != null)
 			{
 				starting();
 			}
@@ -387,13 +366,11 @@ public static class PlayRequest
 	}
 	public static void StartGame_PassPlay(string levelId, PreGameItemMeta[] items, Action starting = null)
 	{
-		bool flag = !PlayRequest.CheckRequirement();
-		if (!flag)
+		if (PlayRequest.CheckRequirement())
 		{
 			bool isPaid = false;
 			string currency = "free";
-			bool flag2 = starting != null;
-			if (flag2)
+			if (starting != null)
 			{
 				starting();
 			}
@@ -407,8 +384,7 @@ public static class PlayRequest
 	/// </summary>
 	public static void StartGame_TP(bool isBrivotraMode, string levelId, PreGameItemMeta[] items, Action notPlay, Action starting = null)
 	{
-		bool flag = !PlayRequest.CheckRequirement();
-		if (!flag)
+		if (PlayRequest.CheckRequirement())
 		{
 			string text;
 			bool flag2;
@@ -420,8 +396,7 @@ public static class PlayRequest
 				string name = ProductsTable.Instance.GetName(levelId);
 				MeldaniaAnalyticsTagManager.TrackEventGamePlayCost("TP", name, discountedArcadeThapPoint);
 				MeldaniaAnalyticsTagManager.TrackEventTPTCSpent("TP", name, discountedArcadeThapPoint);
-				bool flag4 = starting != null;
-				if (flag4)
+				if (starting != null)
 				{
 					starting();
 				}
@@ -448,8 +423,7 @@ public static class PlayRequest
 	/// </summary>
 	public static void StartGame_TC(bool isBrivotraMode, string levelId, PreGameItemMeta[] items, Action notPlay, Action starting = null)
 	{
-		bool flag = !PlayRequest.CheckRequirement();
-		if (!flag)
+		if (PlayRequest.CheckRequirement())
 		{
 			string text;
 			bool flag2;
@@ -461,8 +435,7 @@ public static class PlayRequest
 				string name = ProductsTable.Instance.GetName(levelId);
 				MeldaniaAnalyticsTagManager.TrackEventGamePlayCost("TC", name, arcadeThapCoin);
 				MeldaniaAnalyticsTagManager.TrackEventTPTCSpent("TC", name, arcadeThapCoin);
-				bool flag4 = starting != null;
-				if (flag4)
+				if (starting != null)
 				{
 					starting();
 				}
@@ -486,8 +459,7 @@ public static class PlayRequest
 	}
 	public static void StartGame_Ticket(bool isBrivotraMode, string levelId, PreGameItemMeta[] items, Action notPlay, Action starting = null)
 	{
-		bool flag = !PlayRequest.CheckRequirement();
-		if (!flag)
+		if (PlayRequest.CheckRequirement())
 		{
 			string text;
 			bool flag2;
@@ -499,8 +471,7 @@ public static class PlayRequest
 				string name = ProductsTable.Instance.GetName(levelId);
 				MeldaniaAnalyticsTagManager.TrackEventGamePlayCost("Ticket", name, brivotraModeTicket);
 				MeldaniaAnalyticsTagManager.TrackEventTicketSpent(name, brivotraModeTicket);
-				bool flag4 = starting != null;
-				if (flag4)
+				if (starting != null)
 				{
 					starting();
 				}
@@ -740,10 +711,10 @@ public static class PlayRequest
 	}
 	private static void SendAnalyticEvent(bool isBrivotraMode, string productId, string playCurrency)
 	{
-		string text = isBrivotraMode ? GamePlayMode.Brivotra.ToString() : GamePlayMode.Standard.ToString();
+		string gameMode = isBrivotraMode ? GamePlayMode.Brivotra.ToString() : GamePlayMode.Standard.ToString();
 		string displayName = ProductsTable.Instance.GetDisplayName(productId);
 		string playType = TheGame.PlayType;
-		MeldaniaAnalyticsTagManager.TrackEventSongSessionPlay(displayName, text, playType);
+		MeldaniaAnalyticsTagManager.TrackEventSongSessionPlay(displayName, gameMode, playType);
 	}
 	public static DatabaseHubTransaction Request(bool isBrivotraMode, string productId, string currency, Action<PlayRequestResponse> callback)
 	{
