@@ -239,7 +239,7 @@ public class FacebookSignIn : MonoBehaviour
 
                     if (r2.ok)
                     {
-                        PlayerPrefSettings.SetInt("LatestFacebookLogin_AppBundleVersion", (int)SoftwareVersion.bundleVersionCode);
+                        PlayerPrefSettings.SetInt("LatestFacebookLogin_AppBundleVersion", SoftwareVersion.bundleVersionCode);
 
                         StartCoroutine(PostSignIn_WriteRequest());
                     }
@@ -426,10 +426,10 @@ public class FacebookSignIn : MonoBehaviour
 
         collidersDisabled = false;
 
-        Collider[] enableThoseAllSelfColliderTooMaybe = this.GetComponentsInChildren<Collider>();
-        foreach (var one3 in enableThoseAllSelfColliderTooMaybe)
+        Collider[] ownColliders = this.GetComponentsInChildren<Collider>();
+        foreach (var ownCollider in ownColliders)
         {
-            one3.enabled = true;
+            ownCollider.enabled = true;
         }
     }
 

@@ -52,7 +52,7 @@ public class GlobalManager : MonoBehaviour
 
     public UIMsgBox CreateUIMessageBox()
     {
-        GameObject box = (GameObject)Instantiate(messageBoxPrefab);
+        GameObject box = Instantiate(messageBoxPrefab);
         return box.GetComponent<UIMsgBox>();
     }
 }

@@ -256,7 +256,7 @@ public class MidiConvert
             connect.TryAppendKey (onKeyId);
             // E.g. a 1.5 beat hold gives 6 steps of 0.25: 5 inner keys plus the off key.
             int subSampling = (int)((offKeyBeat - onKeyBeat) / 0.25f);
-            float delta = (offKeyBeat - onKeyBeat) / (float)subSampling;
+            float delta = (offKeyBeat - onKeyBeat) / subSampling;
             float sampleBeat = onKeyBeat;
             // Stops one short because the off key is created separately at the exact end beat.
             for (int j = 0; j < subSampling - 1; j++) {

@@ -199,7 +199,7 @@ public class UIMsgBox : MonoBehaviour
             Vector3 sc = icon.transform.localScale;
             // The aspect comes from the pixel-perfect scale: an 80x40 sprite gives (2, 1). The
             // stretch is off while the scale is read.
-            iconStretch.relativeSize = new Vector2((float)sc.x / sc.y, 1f);
+            iconStretch.relativeSize = new Vector2(sc.x / sc.y, 1f);
             iconStretch.enabled = true;
         
             sc.y = 40f;
@@ -234,7 +234,7 @@ public class UIMsgBox : MonoBehaviour
 
     void AddButton(int index, string label)
     {
-        GameObject button = Instantiate(buttonPrefab) as GameObject;
+        GameObject button = Instantiate(buttonPrefab);
 
         MsgBoxItem item = button.GetComponent<MsgBoxItem>();
         item.msgBox     = this;

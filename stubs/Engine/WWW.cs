@@ -23,7 +23,7 @@ namespace UnityEngine
         AssetBundle bundle;
         bool disposed;
 
-        public WWW(string url) : this(url, (byte[])null, null)
+        public WWW(string url) : this(url, null, null)
         {
         }
 
