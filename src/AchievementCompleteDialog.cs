@@ -18,8 +18,8 @@ public static class AchievementCompleteDialog
 
     public static void TryComplete(string achievementId, string accountAchievementId, string message, string title, Action<bool> callback)
     {
-        string accountId = accountAchievementId ?? achievementId;
-        if (AccountAchievementsTable.Instance.IsCompleted(accountId))
+        string accountAchievementKey = accountAchievementId ?? achievementId;
+        if (AccountAchievementsTable.Instance.IsCompleted(accountAchievementKey))
         {
             if (callback != null)
             {
@@ -28,7 +28,7 @@ public static class AchievementCompleteDialog
             return;
         }
         string token = Guid.NewGuid().ToString();
-        string url = ServerSettings.ResolvedServerEndPoint[0] + "/" + Script + "?token=" + token + "&aid=" + AccountPortal.CurrentAccountID + "&achid=" + achievementId + "&acid=" + accountId;
+        string url = ServerSettings.ResolvedServerEndPoint[0] + "/" + Script + "?token=" + token + "&aid=" + AccountPortal.CurrentAccountID + "&achid=" + achievementId + "&acid=" + accountAchievementKey;
         DatabaseHubTransaction transaction = new DatabaseHubTransaction(url, true, new Dictionary<string, string>());
         AchievementCompleteResponse response = new AchievementCompleteResponse();
         response.requestToken = token;

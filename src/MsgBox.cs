@@ -24,9 +24,9 @@ public class MsgBox : MonoBehaviour
 	/// The negative option goes first, so it gets index 0. That is the button UIMsgBox presses on
 	/// hardware back and on TryCloseAll.
 	/// </summary>
-	public static void TwoOptions(string title, string message, string positiveOption, string negativeOption, Action positionAction, Action negativeAction, bool mini = false, string icon = null, Texture2D iconTexture = null, bool alignToRight = false)
+	public static void TwoOptions(string title, string message, string positiveOption, string negativeOption, Action positiveAction, Action negativeAction, bool mini = false, string icon = null, Texture2D iconTexture = null, bool alignToRight = false)
 	{
-		UIMsgBox.Show(title, message, negativeOption, negativeAction, positiveOption, positionAction, mini, icon, iconTexture, alignToRight);
+		UIMsgBox.Show(title, message, negativeOption, negativeAction, positiveOption, positiveAction, mini, icon, iconTexture, alignToRight);
 	}
 
 	public static void OK(string title, string message, Action ok, bool mini = false, string icon = null, Texture2D iconTexture = null, bool alignToRight = false)

@@ -5,7 +5,7 @@
 /// </summary>
 public static class ProductLocker
 {
-    // Not in Locale: no first-commit file reads this text.
+    // Not in Locale.
     private const string lockedMessage = "Clear XXXXX first to unlock this chart.";
 
     public static bool IsLockedSong(string productId, Lane lanes, Difficulty difficulty)

@@ -102,21 +102,21 @@ public class SerialSubmit {
         if (response.ok) {
             AccountSync.Sync((s) => {
                 if (!String.IsNullOrEmpty(response.serialSuccessMessage)) {
-                    Dictionary<string, object> jSON = response.json;
+                    Dictionary<string, object> json = response.json;
                     long value = 0;
-                    if (jSON["type"].ToString() == "Coins") {
-                        value = Convert.ToInt64(jSON["value"]);
+                    if (json["type"].ToString() == "Coins") {
+                        value = Convert.ToInt64(json["value"]);
                         MeldaniaAnalyticsTagManager.TrackEventSerialTC(value);
                     }
-                    else if (jSON["type"].ToString() == "Gems") {
-                        value = Convert.ToInt64(jSON["value"]);
+                    else if (json["type"].ToString() == "Gems") {
+                        value = Convert.ToInt64(json["value"]);
                         MeldaniaAnalyticsTagManager.TrackEventSerialTP(value);
                     }
-                    else if (jSON["type"].ToString() == "Level") {
-                        MeldaniaAnalyticsTagManager.TrackEventSerialSong(jSON["value"].ToString());
+                    else if (json["type"].ToString() == "Level") {
+                        MeldaniaAnalyticsTagManager.TrackEventSerialSong(json["value"].ToString());
                     }
-                    else if (jSON["type"].ToString() == "TmTicket") {
-                        value = Convert.ToInt64(jSON["value"]);
+                    else if (json["type"].ToString() == "TmTicket") {
+                        value = Convert.ToInt64(json["value"]);
                         MeldaniaAnalyticsTagManager.TrackEventTicketEarnedSerial(value);
                     }
                     
